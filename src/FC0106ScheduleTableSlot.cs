@@ -1,0 +1,192 @@
+using System;
+using Vector.COMdbLib;
+using System.Linq;
+
+namespace Vector.FileEditors.LINConsistencyChecker
+{
+    /// <summary>
+    /// Checks each schedule table slot command against the keywords allowed by the file's protocol
+    /// version, and the argument count of assign NAD.
+    /// </summary>
+    class FC0106ScheduleTableSlot : LINFormatCheckBase
+    {
+        public FC0106ScheduleTableSlot()
+            : base(106)
+        {
+            // Depends on check 30 rather than 102 like the other node checks.
+            predefinedRequirements = new uint[] { 30 };
+        }
+
+        internal override bool Run(LDFReader ldf)
+        {
+            bool temp = true;
+            if (ldf != null && ldf.Model != null)
+            {
+                Container scheduleTables = ldf.Model.FindContainer(CheckerResources.KeywordLDFScheduleTables);
+                ILINScheduleTableSet sTables = CheckerDatabase.ScheduleTables(ldf);
+                if (sTables != null && scheduleTables != null && scheduleTables.IsValid())
+                {
+                    foreach (ILINScheduleTable sTable in sTables)
+                    {
+                        // Tables with no valid block in the file are skipped, since errors need a
+                        // line.
+                        Container cTable = scheduleTables.FindContainer(LINFormat.GetOrginalName(sTable.Name, ldf));
+                        if (cTable != null && cTable.IsValid())
+                        {
+                            // Each slot type looks up only the first matching command block in the
+                            // table, so a table with several slots of one type checks that block
+                            // once per slot and may report it repeatedly.
+                            foreach (ILINScheduleTableSlot slot in sTable.Slots)
+                            {
+                                if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_NAD)
+                                {
+                                    Container cAssignNAD = cTable.FindContainer(CheckerResources.KeywordLDFAssignNAD);
+                                    // An assign NAD block with empty text is not checked at all,
+                                    // so it raises no error under any version.
+                                    if (cAssignNAD != null && cAssignNAD.IsValid() && !string.IsNullOrEmpty(cAssignNAD.GetText()))
+                                    {
+
+                                        // If the keyword is not allowed in this version, the slot
+                                        // is reported without counting arguments.
+                                        if (LINFormat.IsValidKeyword(CheckerResources.KeywordLDFAssignNAD, ldf))
+                                        {
+                                            // The argument count is taken from commas in the raw
+                                            // text: "1, 2, 3, 4" has three commas and four
+                                            // arguments.
+                                            int commaCount = cAssignNAD.GetText().Count(x => x == ','); 
+
+                                        // Requirement : CF_18981
+                                        if (CheckerDatabase.IsHigherVersionThan(ldf, CheckerResources.KeywordLIN20ProtocolVersion))
+                                        {
+                                            if (commaCount != 0)
+                                            {
+                                                SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
+                                                                string.Empty);
+                                                temp = false;
+                                            }
+                                        }
+                                            // In LIN 2.x and ISO 17987-x the argument list must hold three commas
+                                        else if (CheckerDatabase.Is2xVersion(ldf) || CheckerDatabase.IsISO(ldf))
+                                        {
+                                            if (3 != commaCount)
+                                            {
+                                                SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
+                                                                string.Empty);
+                                                temp = false;
+                                            }
+                                        }
+                                        else
+                                        {
+                                            SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                            string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
+                                                            string.Empty);
+                                            temp = false;
+
+                                        }
+                                        }
+                                        else
+                                        { SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
+                                                                string.Empty);
+                                            temp = false;
+                                        }
+
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID_RANGE)
+                                {
+                                    Container cRangeSlot = cTable.FindContainer(CheckerResources.KeywordLDFAssignFrameIdRange);
+                                    // For the remaining slot types only the keyword is tested
+                                    // against the version; their arguments are not counted.
+                                    if (cRangeSlot != null && cRangeSlot.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFAssignFrameIdRange, ldf))
+                                    {
+                                        SubmitError(cRangeSlot.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignFrameIdRange),
+                                                                string.Empty);
+                                        temp = false;
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID)
+                                {
+                                    Container cSlot = cTable.FindContainer(CheckerResources.KeywordLDFAssignFrameId);
+                                    // An absent or invalid block is skipped silently, so only
+                                    // present commands can be reported.
+                                    if (cSlot != null && cSlot.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFAssignFrameId, ldf))
+                                    {
+                                        SubmitError(cSlot.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                            string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignFrameId),
+                                            string.Empty);
+                                        temp = false;
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_CONDITIONAL_CHANGE_NAD)
+                                {
+                                    Container cCondNAD = cTable.FindContainer(CheckerResources.KeywordLDFConditionalChangeNAD);
+                                    if (cCondNAD != null && cCondNAD.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFConditionalChangeNAD, ldf))
+                                    {
+                                        SubmitError(cCondNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFConditionalChangeNAD),
+                                                                string.Empty);
+                                        temp = false;
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_DATA_DUMP)
+                                {
+                                    Container cDataDump = cTable.FindContainer(CheckerResources.KeywordLDFDataDump);
+                                    if (cDataDump != null && cDataDump.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFDataDump, ldf))
+                                    {
+                                        SubmitError(cDataDump.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFDataDump),
+                                                                string.Empty);
+                                        temp = false;
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_FREE_FORMAT)
+                                {
+                                    Container cFreeFormat = cTable.FindContainer(CheckerResources.KeywordLDFFreeFormat);
+                                    if (cFreeFormat != null && cFreeFormat.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFFreeFormat, ldf))
+                                    {
+                                        SubmitError(cFreeFormat.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFFreeFormat),
+                                                                string.Empty);
+                                        temp = false;
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_SAVE_CONFIGURATION)
+                                {
+                                    Container cSaveConfiguration = cTable.FindContainer(CheckerResources.KeywordLDFSaveConfiguration);
+                                    if (cSaveConfiguration != null && cSaveConfiguration.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFSaveConfiguration, ldf))
+                                    {
+                                        SubmitError(cSaveConfiguration.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFSaveConfiguration),
+                                                                string.Empty);
+                                        temp = false;
+                                    }
+                                }
+                                else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_UNASSIGN_FRAME_ID)
+                                {
+                                    // Slot types not listed here pass without any check.
+                                    Container cUnassignFrameID = cTable.FindContainer(CheckerResources.KeywordLDFUnassignFrameID);
+                                    if (cUnassignFrameID != null && cUnassignFrameID.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFUnassignFrameID, ldf))
+                                    {
+                                        SubmitError(cUnassignFrameID.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
+                                                                string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFUnassignFrameID),
+                                                                string.Empty);
+                                        temp = false;
+                                    }
+                                } 
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                temp = CheckFailed();
+            }
+            return temp;
+        }
+    }
+}
