@@ -1,5 +1,5 @@
 using System;
-using static Vector.COMdbLib.XmlReader;
+using static Vector.FileEditors.LINConsistencyChecker.XmlReader;
 
 namespace Vector.FileEditors.LINConsistencyChecker
 {
@@ -9,6 +9,14 @@ namespace Vector.FileEditors.LINConsistencyChecker
             :
             base(id, checkType.format)
         {
+        }
+
+        /// <summary>
+        /// Submits a format finding as a warning.
+        /// </summary>
+        internal LINCheckError SubmitError(int line, string errorDesc, string errorSource, string errorConstraint)
+        {
+            return SubmitError(line, errorDesc, errorSource, errorConstraint, errorSeverity.warning);
         }
     }
 

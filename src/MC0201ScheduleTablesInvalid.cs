@@ -67,6 +67,14 @@ namespace Vector.FileEditors.LINConsistencyChecker
     internal class MC0201ScheduleTablesInvalid : LINModellingCheckBase
     {
         /// <summary>
+        /// positions of the parity bits in the 8-character MSB-first PID string
+        /// </summary>
+        enum LIN_PID_BITS { PARITY_P1 = 0, PARITY_P0 = 1 }
+        /// <summary>
+        /// identifier bits 0 .. 5 of a PID
+        /// </summary>
+        enum LIN_PARITY_BITS_FRAMEID { FRAME_ID_0 = 0, FRAME_ID_1, FRAME_ID_2, FRAME_ID_3, FRAME_ID_4, FRAME_ID_5 }
+        /// <summary>
         /// constructor
         /// </summary>
         public MC0201ScheduleTablesInvalid()

@@ -125,7 +125,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     // The value is 0 if the getter does not set it, so slaves
                                     // without an initial NAD all collide on 0 and every one after
                                     // the first is reported.
-                                    norSlave.GetInitialNAD(out u_initNAD);
+                                    norSlave.GetInitialNAD(ref u_initNAD);
                                     if (l_initNAD.Contains(u_initNAD))
                                     {
                                         Container.Prop keywordInitialNAD = norAttributesContainer.FindProperty(CheckerResources.KeywordLDFInitialNAD);

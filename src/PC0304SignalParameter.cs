@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Vector.COMdbLib;
-using static Vector.COMdbLib.XmlReader;
+using static Vector.FileEditors.LINConsistencyChecker.XmlReader;
 
 namespace Vector.FileEditors.LINConsistencyChecker
 {

@@ -1,5 +1,5 @@
 using Vector.COMdbLib;
-using static Vector.COMdbLib.XmlReader;
+using static Vector.FileEditors.LINConsistencyChecker.XmlReader;
 
 namespace Vector.FileEditors.LINConsistencyChecker
 {

@@ -1,0 +1,33 @@
+// Stands in for the outside database library (Vector.COMdbLib): opens an LDF text as a database.
+using System.Collections.Generic;
+
+namespace Vector.COMdbLib
+{
+    /// <summary>
+    /// A problem found while reading: error or warning, code, 1-based line, text and the object
+    /// concerned.
+    /// </summary>
+    public class DatabaseMessage
+    {
+        public bool IsError;
+        public uint Code;
+        public int Line;
+        public string Description;
+        public string Source;
+    }
+
+    /// <summary>
+    /// Reads LDF text into a database.
+    /// </summary>
+    public static class LDFDatabaseReader
+    {
+        /// <summary>
+        /// Reads the text; the problems found are added to messages. Gives null when no database
+        /// can be opened.
+        /// </summary>
+        public static IDatabase Read(string text, List<DatabaseMessage> messages)
+        {
+            return null;
+        }
+    }
+}
