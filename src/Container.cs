@@ -16,6 +16,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
             public bool IsValid() { return false; }
         }
 
+
+        public Container(string text) { }
+
         public string Name { get; set; }
         public int Line { get; set; }
         public List<Container> Containers { get; } = new List<Container>();
