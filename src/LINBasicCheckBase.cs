@@ -260,7 +260,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
         bool ok = true;
 
         StringBuilder content = document.ErrorText;
-        string[] lines = content.ToString().Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+        string[] lines = content.ToString().Split(new string[] { "\r\n\r\n" }, StringSplitOptions.RemoveEmptyEntries);
         if (null != lines)
         {
           errorSeverity severity = errorSeverity.notification;
@@ -277,10 +277,6 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 var lineNumber = temp[0].Split();
                 if (lineNumber != null)
                   int.TryParse(lineNumber.LastOrDefault(), out lineNo);
-                // Together with the later lineNo - 1 this shifts the line by two, for example line
-                // 12 is reported as 10.
-                if (lineNo > 0)
-                  lineNo-- ;
                 if (null != error)
                 {
                   if (1 == error.Length)
