@@ -211,15 +211,15 @@ namespace Vector.FileEditors.LINConsistencyChecker
           }
 
           /// <summary>
-          /// Works on fullText, not on the argument, and returns the depth-zero non-comment pieces
-          /// joined without separators. It applies the same splitting rules as GetFormattedList.
+          /// Returns the depth-zero non-comment pieces of the given text joined without
+          /// separators. It applies the same splitting rules as GetFormattedList.
           /// </summary>
           public string RemoveComments(string text)
           {
                // Remove comments
                string resultText = string.Empty;
 
-               string[] lines = SplitStringToLineArray(fullText); 
+               string[] lines = SplitStringToLineArray(text); 
 
                List<string> tempLines = new List<string>();
                for (int i = 0; i < lines.Length; i++)
