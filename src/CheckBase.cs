@@ -75,7 +75,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
       }
 
       LinkRequirements();
-      listOfChecks = new List<LINCheckBase>(builtChecksByUId.Values);
+      // Every requirement has a lower number than the check that needs it, so running in UId
+      // order runs each check after its requirements.
+      listOfChecks = builtChecksByUId.Values.OrderBy(check => check.UId).ToList();
       isInitialized = true;
     }
 
