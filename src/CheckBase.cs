@@ -408,7 +408,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
       // Formats the id with four digits, for example 20 gives "0020".
       string errorSource = string.Format("{0:D4}", requiredCheckNumber);
       string errorConstraint = string.Empty;
-      errorSeverity severity = errorSeverity.notification;
+      errorSeverity severity = errorSeverity.skipped;
       SubmitError(-1, errorDesc, errorSource, errorConstraint, severity);
     }
 
