@@ -1,5 +1,6 @@
 // Stands in for the outside database library (Vector.COMdbLib): opens an LDF text as a database.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Vector.COMdbLib
 {
@@ -23,11 +24,17 @@ namespace Vector.COMdbLib
     {
         /// <summary>
         /// Reads the text; the problems found are added to messages. Gives null when no database
-        /// can be opened.
+        /// can be opened (the text does not start with LIN_description_file).
         /// </summary>
         public static IDatabase Read(string text, List<DatabaseMessage> messages)
         {
-            return null;
+            List<DatabaseMessage> found = new List<DatabaseMessage>();
+            IDatabase database = new LDFParser(LDFTokenizer.Tokenize(text ?? string.Empty, found), found).Read();
+            if (database != null)
+            {
+                messages.AddRange(found.OrderBy(message => message.Line));
+            }
+            return database;
         }
     }
 }
