@@ -189,9 +189,128 @@ namespace Vector.COMdbLib
         public LINChecksumModel CSModel { get; set; }
     }
 
+    internal sealed class EventTriggeredFrame : Frame, ILINEventTriggeredFrame
+    {
+        public readonly FrameSet Associated = new FrameSet();
+
+        public ILINFrameSet AssociatedFrames => Associated;
+        public ILINScheduleTable CollisionResolvingScheduleTable { get; set; }
+        public LINChecksumModel CSModel { get; set; }
+    }
+
+    internal sealed class SporadicFrame : Frame, ILINSporadicFrame
+    {
+        public readonly FrameSet Associated = new FrameSet();
+
+        public ILINFrameSet AssociatedFrames => Associated;
+    }
+
     internal sealed class ConfigurableFrame : IConfigurableFrame
     {
         public ILINFrame LINFrame { get; set; }
+    }
+
+    internal sealed class ScheduleTable : ILINScheduleTable
+    {
+        public readonly SlotSet SlotList = new SlotSet();
+
+        public string Name { get; set; }
+        public ILINScheduleTableSlotSet Slots => SlotList;
+    }
+
+    /// <summary>
+    /// A slot naming a frame that is not an unconditional one (event-triggered, sporadic,
+    /// MasterReq, SlaveResp); the base of all other slots.
+    /// </summary>
+    internal class Slot : ILINScheduleTableSlot
+    {
+        public ILINFrame LINFrame { get; set; }
+        public LINScheduleTableSlotType SlotType { get; set; }
+        public double SlotDelay { get; set; }
+    }
+
+    internal sealed class UnconditionalFrameSlot : Slot, IUnconditionalFrameSlot { }
+    internal sealed class ConditionalChangeNADSlot : Slot, IConditionalChangeNADSlot { }
+    internal sealed class FreeFormatSlot : Slot, IFreeFormatSlot { }
+
+    internal class CommandSlot : Slot, ISlaveCommandSlot
+    {
+        public ILINSlaveNode LINSlaveNode { get; set; }
+    }
+
+    internal sealed class SaveConfigurationSlot : CommandSlot, ISaveConfigurationSlot { }
+    internal sealed class DataDumpSlot : CommandSlot, IDataDumpSlot { }
+
+    /// <summary>
+    /// AssignNAD: the values of the LIN 2.0 form, or those of the node's attributes.
+    /// </summary>
+    internal sealed class AssignNADSlot : CommandSlot, IAssignNADSlot
+    {
+        /// <summary>Old NAD, supplier, function, new NAD of the 2.0 form; null for { node }.</summary>
+        public uint[] Values;
+
+        private SlaveNode Node => LINSlaveNode as SlaveNode;
+
+        public void GetOldNAD(ref uint nad)
+        {
+            if (Values != null)
+            {
+                nad = Values[0];
+            }
+            else if (Node != null)
+            {
+                nad = Node.InitialNAD ?? Node.ConfiguredNAD;
+            }
+        }
+
+        public void GetSupplierID(ref uint id) => id = Values != null ? Values[1] : Node?.SupplierID ?? id;
+        public void GetFunctionID(ref uint id) => id = Values != null ? Values[2] : Node?.FunctionID ?? id;
+        public void GetNewNAD(ref uint nad) => nad = Values != null ? Values[3] : Node?.ConfiguredNAD ?? nad;
+    }
+
+    /// <summary>
+    /// AssignFrameIdRange: a missing PID is the protected ID of the node's configurable frame at
+    /// FrameIndex + n, 255 past the end of that list.
+    /// </summary>
+    internal sealed class AssignFrameIdRangeSlot : CommandSlot, IAssignFrameIdRangeSlot
+    {
+        public ushort[] PIDs;
+
+        public uint FrameIndex { get; set; }
+
+        public void GetFramePID1(out ushort pid) => pid = PID(0);
+        public void GetFramePID2(out ushort pid) => pid = PID(1);
+        public void GetFramePID3(out ushort pid) => pid = PID(2);
+        public void GetFramePID4(out ushort pid) => pid = PID(3);
+
+        private ushort PID(uint n)
+        {
+            if (PIDs != null)
+            {
+                return PIDs[n];
+            }
+            ILINFrame frame = LINSlaveNode?.ConfigurableFrames[FrameIndex + n]?.LINFrame;
+            return frame == null ? (ushort)255 : ProtectedID(frame.ID);
+        }
+
+        /// <summary>The ID with its parity bits P0 (bit 6) and P1 (bit 7).</summary>
+        public static ushort ProtectedID(uint id)
+        {
+            uint Bit(int n) => (id >> n) & 1;
+            uint p0 = Bit(0) ^ Bit(1) ^ Bit(2) ^ Bit(4);
+            uint p1 = 1 ^ Bit(1) ^ Bit(3) ^ Bit(4) ^ Bit(5);
+            return (ushort)((id & 0x3F) | (p0 << 6) | (p1 << 7));
+        }
+    }
+
+    internal sealed class AssignFrameIdSlot : CommandSlot, IAssignFrameIdSlot
+    {
+        public ILINFrame FrameToAssign { get; set; }
+    }
+
+    internal sealed class UnassignFrameIdSlot : CommandSlot, IUnassignFrameIdSlot
+    {
+        public ILINFrame FrameToUnassign { get; set; }
     }
 
     internal sealed class EncodingType : ILDFEncodingType

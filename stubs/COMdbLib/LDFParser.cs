@@ -28,6 +28,22 @@ namespace Vector.COMdbLib
         };
 
         /// <summary>
+        /// Schedule table commands: slot type and the argument shapes allowed (i = name, n = number).
+        /// </summary>
+        private static readonly Dictionary<string, (LINScheduleTableSlotType Type, string[] Shapes)> Commands =
+            new Dictionary<string, (LINScheduleTableSlotType, string[])>
+        {
+            ["AssignNAD"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_NAD, new[] { "i", "nnnn" }),
+            ["ConditionalChangeNAD"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_CONDITIONAL_CHANGE_NAD, new[] { "nnnnnn" }),
+            ["DataDump"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_DATA_DUMP, new[] { "innnnn" }),
+            ["SaveConfiguration"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_SAVE_CONFIGURATION, new[] { "i" }),
+            ["AssignFrameIdRange"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID_RANGE, new[] { "in", "innnnn" }),
+            ["FreeFormat"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_FREE_FORMAT, new[] { "nnnnnnnn" }),
+            ["AssignFrameId"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID, new[] { "ii" }),
+            ["UnassignFrameId"] = (LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_UNASSIGN_FRAME_ID, new[] { "ii" })
+        };
+
+        /// <summary>
         /// Thrown where a definition cannot be read on.
         /// </summary>
         private sealed class SyntaxError : Exception
@@ -49,8 +65,10 @@ namespace Vector.COMdbLib
         private readonly Dictionary<string, Signal> signals = new Dictionary<string, Signal>();
         private readonly Dictionary<string, Frame> frames = new Dictionary<string, Frame>();
         private readonly List<Frame> frameList = new List<Frame>();
+        private readonly Dictionary<string, ScheduleTable> tables = new Dictionary<string, ScheduleTable>();
         private readonly Dictionary<string, EncodingType> encodings = new Dictionary<string, EncodingType>();
         private readonly HashSet<string> attributedNodes = new HashSet<string>();
+        private readonly List<uint> dynamicIDs = new List<uint>();
         private int pos;
         private int depth;
         /// <summary>Name of the definition being read: the source of its messages.</summary>
@@ -229,7 +247,8 @@ namespace Vector.COMdbLib
 
         private void Report(bool isError, uint code, int line, string description, string source)
         {
-            messages.Add(new DatabaseMessage { IsError = isError, Code = code, Line = line, Description = description, Source = source });
+            // LDFReader's readers split its lines at ':'
+            messages.Add(new DatabaseMessage { IsError = isError, Code = code, Line = line, Description = description, Source = source.Replace(':', ' ') });
         }
 
         private void Warn(uint code, Token at, string description) => Report(false, code, at.Line, description, at.Text);
@@ -303,6 +322,19 @@ namespace Vector.COMdbLib
             return node as SlaveNode;
         }
 
+        /// <summary>
+        /// An unconditional frame that an event-triggered or sporadic frame stands for.
+        /// </summary>
+        private UnconditionalFrame FindAssociated(Token name)
+        {
+            Frame frame = Find(frames, name, "frame");
+            if (frame != null && (!(frame is UnconditionalFrame) || frame.IsDiagnostic))
+            {
+                Warn(CodeWarning, name, "No unconditional frame");
+            }
+            return frame is UnconditionalFrame unconditional && !frame.IsDiagnostic ? unconditional : null;
+        }
+
         #endregion
 
         #region Definitions
@@ -349,8 +381,20 @@ namespace Vector.COMdbLib
                 case "Diagnostic_frames":
                     Section(DiagnosticFrameDefinition);
                     return;
+                case "Sporadic_frames":
+                    Section(SporadicFrameDefinition);
+                    return;
+                case "Event_triggered_frames":
+                    Section(EventTriggeredFrameDefinition);
+                    return;
+                case "Dynamic_frames":
+                    Section(DynamicFrames);
+                    return;
                 case "Node_attributes":
                     Section(NodeAttributes);
+                    return;
+                case "Schedule_tables":
+                    Section(ScheduleTableDefinition);
                     return;
                 case "Signal_encoding_types":
                     Section(EncodingTypeDefinition);
@@ -362,13 +406,6 @@ namespace Vector.COMdbLib
                 case "Diagnostic_addresses":
                 case "Signal_groups":
                     // read by the checker from the text only
-                    Resync(depth);
-                    return;
-                case "Sporadic_frames":
-                case "Event_triggered_frames":
-                case "Dynamic_frames":
-                case "Schedule_tables":
-                    // not read yet
                     Resync(depth);
                     return;
                 default:
@@ -502,6 +539,19 @@ namespace Vector.COMdbLib
         }
 
         /// <summary>
+        /// `id, ...;` in Dynamic_frames.
+        /// </summary>
+        private void DynamicFrames()
+        {
+            dynamicIDs.Add(Unsigned("Frame ID"));
+            while (Accept(","))
+            {
+                dynamicIDs.Add(Unsigned("Frame ID"));
+            }
+            End();
+        }
+
+        /// <summary>
         /// `{ signal, offset; ... }` of a frame.
         /// </summary>
         private List<(Token Signal, uint Offset)> Mappings()
@@ -582,6 +632,52 @@ namespace Vector.COMdbLib
                 UnconditionalFrame frame = new UnconditionalFrame { Name = name, ID = id, Size = 8, IsDiagnostic = true, FrameType = LINFrameType.LINFrameTypeDiagnostic };
                 frames.Add(name, frame);
                 frameList.Add(frame);
+            }
+        }
+
+        /// <summary>
+        /// `name: frame, ...;`
+        /// </summary>
+        private void SporadicFrameDefinition()
+        {
+            Token name = Identifier("Frame name");
+            subject = name.Text;
+            Expect(":");
+            List<Token> associated = Identifiers("Frame name");
+            End();
+            SporadicFrame frame = new SporadicFrame { Name = name.Text, FrameType = LINFrameType.LINFrameTypeSporadic };
+            if (Define(frames, name, (Frame)frame))
+            {
+                frameList.Add(frame);
+                resolve.Add(() => associated.ForEach(t => frame.Associated.Add(FindAssociated(t))));
+            }
+        }
+
+        /// <summary>
+        /// `name: id, frame, ...;` up to LIN 2.0, `name: collision table, id, frame, ...;` from 2.1.
+        /// </summary>
+        private void EventTriggeredFrameDefinition()
+        {
+            Token name = Identifier("Frame name");
+            subject = name.Text;
+            Expect(":");
+            Token table = null;
+            if (Peek.Kind == TokenKind.Identifier)
+            {
+                table = Next();
+                Expect(",");
+            }
+            EventTriggeredFrame frame = new EventTriggeredFrame { Name = name.Text, ID = Unsigned("Frame ID"), FrameType = LINFrameType.LINFrameTypeEventTriggered };
+            List<Token> associated = Accept(",") ? Identifiers("Frame name") : new List<Token>();
+            End();
+            if (Define(frames, name, (Frame)frame))
+            {
+                frameList.Add(frame);
+                resolve.Add(() =>
+                {
+                    frame.CollisionResolvingScheduleTable = table == null ? null : Find(tables, table, "schedule table");
+                    associated.ForEach(t => frame.Associated.Add(FindAssociated(t)));
+                });
             }
         }
 
@@ -717,6 +813,123 @@ namespace Vector.COMdbLib
         }
 
         /// <summary>
+        /// `name { entry delay n ms; ... }`; the slots are made once all frames and nodes are known.
+        /// </summary>
+        private void ScheduleTableDefinition()
+        {
+            Token name = Identifier("Schedule table name");
+            subject = name.Text;
+            ScheduleTable table = new ScheduleTable { Name = name.Text };
+            List<Action> slots = new List<Action>();
+            Expect("{");
+            while (!AtBlockEnd)
+            {
+                Guard(() => slots.Add(SlotEntry(table)));
+            }
+            Expect("}");
+            if (Define(tables, name, table))
+            {
+                bus.Tables.Add(table);
+                resolve.AddRange(slots);
+            }
+        }
+
+        /// <summary>
+        /// `frame delay n ms;` or `command { arguments } delay n ms;`
+        /// </summary>
+        private Action SlotEntry(ScheduleTable table)
+        {
+            Token entry = Identifier("Frame or command");
+            List<Token> arguments = new List<Token>();
+            bool isCommand = Commands.TryGetValue(entry.Text, out (LINScheduleTableSlotType Type, string[] Shapes) command);
+            if (isCommand)
+            {
+                Expect("{");
+                while (!AtBlockEnd)
+                {
+                    if (Peek.Kind != TokenKind.Identifier && !IsUnsigned(Peek, uint.MaxValue, out uint _))
+                    {
+                        throw Expected("Argument");
+                    }
+                    arguments.Add(Next());
+                    if (!Accept(","))
+                    {
+                        break;
+                    }
+                }
+                Expect("}");
+                string shape = string.Concat(arguments.Select(t => t.Kind == TokenKind.Number ? 'n' : 'i'));
+                if (!command.Shapes.Contains(shape))
+                {
+                    throw new SyntaxError(entry.Line, "Invalid arguments of " + entry.Text);
+                }
+            }
+            Expect("delay");
+            double delay = Number("Delay");
+            Accept("ms");
+            End();
+            return () =>
+            {
+                Slot slot = isCommand ? MakeCommandSlot(entry.Text, arguments) : MakeFrameSlot(entry);
+                if (slot != null)
+                {
+                    slot.SlotDelay = delay;
+                    if (isCommand)
+                    {
+                        slot.SlotType = command.Type;
+                        slot.LINFrame = frames["MasterReq"];
+                    }
+                    table.SlotList.Add(slot);
+                }
+            };
+        }
+
+        private Slot MakeFrameSlot(Token name)
+        {
+            Frame frame = Find(frames, name, "frame");
+            if (frame == null)
+            {
+                return null;
+            }
+            Slot slot = frame is UnconditionalFrame && !frame.IsDiagnostic ? new UnconditionalFrameSlot() : new Slot();
+            slot.LINFrame = frame;
+            slot.SlotType = !frame.IsDiagnostic ? LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_FRAME
+                : frame.ID == 0x3D ? LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_SLAVE_RESP
+                : LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_MASTER_REQ;
+            return slot;
+        }
+
+        private Slot MakeCommandSlot(string command, List<Token> arguments)
+        {
+            uint[] values = arguments.Where(t => t.Kind == TokenKind.Number).Select(t => IsUnsigned(t, uint.MaxValue, out uint value) ? value : 0).ToArray();
+            SlaveNode node = arguments.Count > 0 && arguments[0].Kind == TokenKind.Identifier ? FindSlave(arguments[0]) : null;
+            switch (command)
+            {
+                case "AssignNAD":
+                    return new AssignNADSlot { LINSlaveNode = node, Values = values.Length == 4 ? values : null };
+                case "AssignFrameIdRange":
+                    return new AssignFrameIdRangeSlot
+                    {
+                        LINSlaveNode = node,
+                        FrameIndex = values[0],
+                        PIDs = values.Length == 5 ? values.Skip(1).Select(pid => (ushort)pid).ToArray() : null
+                    };
+                case "AssignFrameId":
+                    return new AssignFrameIdSlot { LINSlaveNode = node, FrameToAssign = Find(frames, arguments[1], "frame") };
+                case "UnassignFrameId":
+                    return new UnassignFrameIdSlot { LINSlaveNode = node, FrameToUnassign = Find(frames, arguments[1], "frame") };
+                case "SaveConfiguration":
+                    return new SaveConfigurationSlot { LINSlaveNode = node };
+                case "DataDump":
+                    return new DataDumpSlot { LINSlaveNode = node };
+                case "ConditionalChangeNAD":
+                    return new ConditionalChangeNADSlot();
+                default:
+                    return new FreeFormatSlot();
+            }
+        }
+
+        /// <summary>
         /// `name { logical_value, v[, "text"]; physical_value, min, max, scale, offset[, "unit"];
         /// bcd_value; ascii_value; }`
         /// </summary>
@@ -812,7 +1025,8 @@ namespace Vector.COMdbLib
 
         /// <summary>
         /// Fills the frame sets and the relations the file implies: checksum models, publishers and
-        /// subscribers of frames and signals and each slave's frames.
+        /// subscribers of frames and signals, sizes of event-triggered and sporadic frames, each
+        /// slave's frames, dynamic IDs and the slave that a LIN 2.0 AssignNAD addresses.
         /// </summary>
         private void Derive()
         {
@@ -821,6 +1035,9 @@ namespace Vector.COMdbLib
             {
                 bus.Frames.Add(frame);
                 bus.UnconditionalFrames.Add(frame as UnconditionalFrame);
+                bus.EventTriggeredFrames.Add(frame as EventTriggeredFrame);
+                bus.SporadicFrames.Add(frame as SporadicFrame);
+                frame.IsDynamicID = dynamicIDs.Contains(frame.ID) && !frame.IsDiagnostic;
             }
             foreach (UnconditionalFrame frame in frameList.OfType<UnconditionalFrame>())
             {
@@ -847,16 +1064,33 @@ namespace Vector.COMdbLib
             {
                 signal.Tx.Add(signal.Publisher);
             }
+            foreach (EventTriggeredFrame frame in frameList.OfType<EventTriggeredFrame>())
+            {
+                UnconditionalFrame first = frame.Associated[0] as UnconditionalFrame;
+                frame.Size = first?.Size ?? 0;
+                frame.CSModel = first?.CSModel ?? LINChecksumModel.Enhanced;
+                frame.Associated.Items.ForEach(associated => ((Frame)associated).Tx.Items.ForEach(frame.Tx.Add));
+            }
+            foreach (SporadicFrame frame in frameList.OfType<SporadicFrame>())
+            {
+                frame.ID = frame.Associated[0]?.ID ?? 0;
+                frame.Size = frame.Associated[0]?.Size ?? 0;
+                frame.Tx.Add(bus.Master);
+            }
             foreach (SlaveNode slave in bus.Slaves.Items)
             {
                 frameList.Where(f => f.Tx.ContainsObject(slave)).ToList().ForEach(slave.Tx.Add);
                 frameList.Where(f => f.Rx.ContainsObject(slave)).ToList().ForEach(slave.Rx.Add);
             }
+            foreach (AssignNADSlot slot in bus.Tables.Items.SelectMany(t => t.Slots).OfType<AssignNADSlot>().Where(s => s.Values != null))
+            {
+                slot.LINSlaveNode = bus.Slaves.FirstOrDefault(s => s.ConfiguredNAD == slot.Values[3]);
+            }
         }
 
         /// <summary>
-        /// With a Channel_name, the names of slaves, signals, frames and encoding types end in
-        /// _name.
+        /// With a Channel_name, the names of slaves, signals, frames, schedule tables and encoding
+        /// types end in _name.
         /// </summary>
         private void Rename()
         {
@@ -866,6 +1100,7 @@ namespace Vector.COMdbLib
                 bus.Slaves.Items.ForEach(slave => ((SlaveNode)slave).Name += postfix);
                 signals.Values.ToList().ForEach(signal => signal.Name += postfix);
                 frameList.ForEach(frame => frame.Name += postfix);
+                tables.Values.ToList().ForEach(table => table.Name += postfix);
                 encodings.Values.ToList().ForEach(encoding => encoding.Name += postfix);
             }
         }

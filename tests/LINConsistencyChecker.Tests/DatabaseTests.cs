@@ -72,6 +72,100 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         }
 
         [Fact]
+        public void ReadsEventTriggeredAndSporadicFramesAndScheduleTables()
+        {
+            LDFReader ldf = Read("lin21.ldf");
+            ILINEventTriggeredFrame evt = CheckerDatabase.EventTriggeredFrames(ldf).Single();
+            Assert.Equal((0x3Au, LINFrameType.DAL_LF_ETF, 2u, LINChecksumModel.Enhanced), (evt.ID, evt.FrameType, evt.Size, evt.CSModel));
+            Assert.Equal(new[] { "LSM_Evt", "RSM_Evt" }, evt.AssociatedFrames.Select(f => f.Name));
+            Assert.Same(CheckerDatabase.ScheduleTables(ldf)[1], evt.CollisionResolvingScheduleTable);
+            Assert.All(CheckerDatabase.Slaves(ldf), slave => Assert.Contains(evt, slave.TxFrameOrPDUs));
+
+            ILINSporadicFrame sporadic = CheckerDatabase.SporadicFrames(ldf).Single();
+            Assert.Equal(new[] { "CEM_Dim", "CEM_Mode" }, sporadic.AssociatedFrames.Select(f => f.Name));
+            Assert.Same(CheckerDatabase.Master(ldf), sporadic.TxNodes.Single());
+
+            ILINScheduleTableSlot[] normal = CheckerDatabase.ScheduleTables(ldf)[0].Slots.ToArray();
+            Assert.Equal(new[] { true, true, true, false, false }, normal.Select(slot => slot is IUnconditionalFrameSlot));
+            Assert.Equal(new[] { 10.0 }, normal.Select(slot => slot.SlotDelay).Distinct());
+            Assert.Same(evt, normal[4].LINFrame);
+
+            ILINScheduleTableSlot[] slots = CheckerDatabase.ScheduleTables(ldf)[2].Slots.ToArray();
+            Assert.Equal(new[] { "MasterReq" }, slots.Take(8).Select(slot => slot.LINFrame.Name).Distinct());
+            Assert.Equal(LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_NAD, slots[0].SlotType);
+            IAssignNADSlot assignNAD = Assert.IsAssignableFrom<IAssignNADSlot>(slots[0]);
+            uint oldNAD = 0, newNAD = 0, supplier = 0, function = 0;
+            assignNAD.GetOldNAD(ref oldNAD);
+            assignNAD.GetNewNAD(ref newNAD);
+            assignNAD.GetSupplierID(ref supplier);
+            assignNAD.GetFunctionID(ref function);
+            Assert.Equal(("LSM", 1u, 0x20u, 0x1Eu, 1u), (assignNAD.LINSlaveNode.Name, oldNAD, newNAD, supplier, function));
+            Assert.IsAssignableFrom<IConditionalChangeNADSlot>(slots[1]);
+            Assert.IsAssignableFrom<IDataDumpSlot>(slots[2]);
+            Assert.Equal(new ushort[] { 0x50, 0x11, 0x20, 0xF0 }, PIDs(slots[3], "LSM", 0));
+            Assert.Equal(new ushort[] { 0x92, 0x61, 0xB1, 0xBA }, PIDs(slots[4], "RSM", 1));
+            Assert.Equal("RSM", Assert.IsAssignableFrom<ISaveConfigurationSlot>(slots[5]).LINSlaveNode.Name);
+            Assert.Equal(20.0, Assert.IsAssignableFrom<IFreeFormatSlot>(slots[6]).SlotDelay);
+            Assert.Equal(LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_MASTER_REQ, slots[7].SlotType);
+            Assert.Equal((LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_SLAVE_RESP, "SlaveResp"), (slots[8].SlotType, slots[8].LINFrame.Name));
+        }
+
+        private static ushort[] PIDs(ILINScheduleTableSlot slot, string node, uint index)
+        {
+            IAssignFrameIdRangeSlot range = Assert.IsAssignableFrom<IAssignFrameIdRangeSlot>(slot);
+            Assert.Equal((node, index), (range.LINSlaveNode.Name, range.FrameIndex));
+            ushort[] pids = new ushort[4];
+            range.GetFramePID1(out pids[0]);
+            range.GetFramePID2(out pids[1]);
+            range.GetFramePID3(out pids[2]);
+            range.GetFramePID4(out pids[3]);
+            return pids;
+        }
+
+        [Fact]
+        public void ReadsLin20FormsOfEventTriggeredFramesAndCommands()
+        {
+            LDFReader ldf = Read("lin20.ldf");
+            Assert.Null(CheckerDatabase.EventTriggeredFrames(ldf).Single().CollisionResolvingScheduleTable);
+            Assert.Equal(new[] { "CEM_Dyn" }, CheckerDatabase.Frames(ldf).Where(f => f.IsDynamicID).Select(f => f.Name));
+            ILINScheduleTableSlot[] slots = CheckerDatabase.ScheduleTables(ldf)[1].Slots.ToArray();
+            IAssignNADSlot assignNAD = Assert.IsAssignableFrom<IAssignNADSlot>(slots[0]);
+            uint oldNAD = 0, newNAD = 0;
+            assignNAD.GetOldNAD(ref oldNAD);
+            assignNAD.GetNewNAD(ref newNAD);
+            Assert.Equal(("LSM", 0x20u, 0x20u), (assignNAD.LINSlaveNode.Name, oldNAD, newNAD));
+            IAssignFrameIdSlot assign = Assert.IsAssignableFrom<IAssignFrameIdSlot>(slots[1]);
+            IUnassignFrameIdSlot unassign = Assert.IsAssignableFrom<IUnassignFrameIdSlot>(slots[2]);
+            Assert.Equal(("LSM", "LSM_Frm", "RSM", "RSM_Evt"), (assign.LINSlaveNode.Name, assign.FrameToAssign.Name, unassign.LINSlaveNode.Name, unassign.FrameToUnassign.Name));
+        }
+
+        [Fact]
+        public void ReadsJ2602HeaderLengthAndResponseTolerances()
+        {
+            LDFReader ldf = Read("j2602.ldf");
+            CheckerDatabase.Master(ldf).GetJ2602HeaderLength(out double bits);
+            CheckerDatabase.Master(ldf).GetJ2602ResponseTolerance(out double masterTolerance);
+            CheckerDatabase.Slaves(ldf)[0].GetJ2602ResponseTolerance(out double slaveTolerance);
+            Assert.Equal((10.417, 48.0, 40.0, 38.0), (CheckerDatabase.LINBus(ldf).BaudRate, bits, masterTolerance, slaveTolerance));
+            Assert.True(CheckerDatabase.IsJ2602(ldf));
+        }
+
+        [Theory]
+        [InlineData("lin13.ldf")]
+        [InlineData("lin20.ldf")]
+        [InlineData("lin21.ldf")]
+        [InlineData("lin22.ldf")]
+        [InlineData("j2602.ldf")]
+        [InlineData("iso.ldf")]
+        public void ReadsCleanFilesWithoutMessages(string file)
+        {
+            LDFReader ldf = Read(file);
+            Assert.NotNull(CheckerDatabase.LINBus(ldf));
+            Assert.Equal(string.Empty, ldf.ErrorText.ToString());
+            Assert.Equal(file == "iso.ldf", CheckerDatabase.IsMotorola(ldf));
+        }
+
+        [Fact]
         public void ReportsUnreadableTextAndUndefinedReferencesByLine()
         {
             string text = @"LIN_description_file;
@@ -92,12 +186,17 @@ Frames {
     X, 8;
   }
 }
+Schedule_tables {
+  T { F delay 10 ms; G delay 10 ms; }
+}
 ";
             LDFReader ldf = new LDFReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), null, "en");
             Assert.Equal("Error (Code: 200000000): line 10:\n';' expected: A\r\n\r\n"
-                + "Warning (Code: 300000012): line 16:\nUndefined signal: X\r\n\r\n", ldf.ErrorText.ToString());
+                + "Warning (Code: 300000012): line 16:\nUndefined signal: X\r\n\r\n"
+                + "Warning (Code: 300000012): line 20:\nUndefined frame: G\r\n\r\n", ldf.ErrorText.ToString());
             Assert.Equal(new[] { "A", "B" }, CheckerDatabase.Signals(ldf).Select(s => s.Name));
             Assert.Equal("A", CheckerDatabase.Frames(ldf).First().MappedSignals.Single().Signal.Name);
+            Assert.Equal("F", CheckerDatabase.ScheduleTables(ldf).Single().Slots.Single().LINFrame.Name);
         }
     }
 }
