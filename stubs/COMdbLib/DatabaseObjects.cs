@@ -326,7 +326,7 @@ namespace Vector.COMdbLib
     }
 
     /// <summary>A physical_value range or a logical_value (both bounds the value).</summary>
-    internal sealed class Encoding : ILinearEncoding, ITextualEncoding
+    internal sealed class EncodingRange : ILinearEncoding, ITextualEncoding
     {
         public long LowerBound { get; set; }
         public long UpperBound { get; set; }

@@ -958,7 +958,7 @@ namespace Vector.COMdbLib
                 case "logical_value":
                     Expect(",");
                     long value = (long)Number("Signal value");
-                    encoding.Textual.Add(new Encoding { LowerBound = value, UpperBound = value });
+                    encoding.Textual.Add(new EncodingRange { LowerBound = value, UpperBound = value });
                     break;
                 case "physical_value":
                     Expect(",");
@@ -969,7 +969,7 @@ namespace Vector.COMdbLib
                     Number("Scale");
                     Expect(",");
                     Number("Offset");
-                    encoding.Linear.Add(new Encoding { LowerBound = min, UpperBound = max });
+                    encoding.Linear.Add(new EncodingRange { LowerBound = min, UpperBound = max });
                     break;
                 case "bcd_value":
                     encoding.HasBCDEncoding = true;
