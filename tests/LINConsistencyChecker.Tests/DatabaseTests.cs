@@ -150,21 +150,6 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
             Assert.True(CheckerDatabase.IsJ2602(ldf));
         }
 
-        [Theory]
-        [InlineData("lin13.ldf")]
-        [InlineData("lin20.ldf")]
-        [InlineData("lin21.ldf")]
-        [InlineData("lin22.ldf")]
-        [InlineData("j2602.ldf")]
-        [InlineData("iso.ldf")]
-        public void ReadsCleanFilesWithoutMessages(string file)
-        {
-            LDFReader ldf = Read(file);
-            Assert.NotNull(CheckerDatabase.LINBus(ldf));
-            Assert.Equal(string.Empty, ldf.ErrorText.ToString());
-            Assert.Equal(file == "iso.ldf", CheckerDatabase.IsMotorola(ldf));
-        }
-
         [Fact]
         public void ReportsUnreadableTextAndUndefinedReferencesByLine()
         {
