@@ -350,7 +350,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 													{
 														if (null != configFrame.LINFrame)
 														{
-															if (propMessageIDRange.Name == configFrame.LINFrame.Name)
+															if (propMessageIDRange.Name == LINFormat.GetOrginalName(configFrame.LINFrame.Name, ldf))
 															{
 																// This builds a single-value constraint equal to the
 																// frame's own ID, so the configured message ID must
