@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Text;
 using Vector.COMdbLib;
 using Xunit;
 
@@ -11,7 +9,7 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
     /// </summary>
     public class DatabaseTests
     {
-        private static LDFReader Read(string file) => new LDFReader(Path.Combine("Files", file), null, "en");
+        private static LDFReader Read(string file) => new LDFReader(Ldf.Path(file), null, "en");
 
         private static string Original(string name, LDFReader ldf) => LINFormat.GetOrginalName(name, ldf);
 
@@ -175,7 +173,7 @@ Schedule_tables {
   T { F delay 10 ms; G delay 10 ms; }
 }
 ";
-            LDFReader ldf = new LDFReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), null, "en");
+            LDFReader ldf = Ldf.Read(text);
             Assert.Equal("Error (Code: 200000000): line 10:\n';' expected: A\r\n\r\n"
                 + "Warning (Code: 300000012): line 16:\nUndefined signal: X\r\n\r\n"
                 + "Warning (Code: 300000012): line 20:\nUndefined frame: G\r\n\r\n", ldf.ErrorText.ToString());

@@ -1,5 +1,3 @@
-using System.IO;
-using System.Text;
 using Xunit;
 
 namespace Vector.FileEditors.LINConsistencyChecker.Tests
@@ -22,11 +20,6 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
             "  }\n" +
             "}\n";
 
-        static LDFReader Read(string text)
-        {
-            return new LDFReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), null, "en");
-        }
-
         [Fact]
         public void TxtReaderFindsSectionsPropertiesAndTexts()
         {
@@ -45,15 +38,15 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         public void LDFWriterGivesSectionTextAndTheLineOfTheNextSection()
         {
             int line;
-            string text = LDFWriter.InsertSignalsIso(Read(IsoText), out line);
+            string text = LDFWriter.InsertSignalsIso(Ldf.Read(IsoText), out line);
 
             Assert.Contains(CheckerResources.KeywordLDFSignals, text);
             Assert.Equal(9, line);
 
-            LDFWriter.InsertScheduleTablesIso(Read(IsoText), out line);
+            LDFWriter.InsertScheduleTablesIso(Ldf.Read(IsoText), out line);
             Assert.Equal(-1, line);
 
-            text = LDFWriter.InsertNodeAttributes21(Read(IsoText), out line);
+            text = LDFWriter.InsertNodeAttributes21(Ldf.Read(IsoText), out line);
             Assert.Contains("\"2.1\"", text);
             Assert.DoesNotContain("<LIN_protocol_version>", text);
         }

@@ -18,6 +18,14 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         }
 
         /// <summary>
+        /// A reader on an LDF text.
+        /// </summary>
+        public static LDFReader Read(string text)
+        {
+            return new LDFReader(new MemoryStream(Encoding.UTF8.GetBytes(text)), null, "en");
+        }
+
+        /// <summary>
         /// Runs every check on the file with each pair (old text, new text) replaced once.
         /// </summary>
         public static IList<ILINCheckError> Check(string name, params string[] replacements)

@@ -1,5 +1,3 @@
-using System.IO;
-using System.Text;
 using Xunit;
 
 namespace Vector.FileEditors.LINConsistencyChecker.Tests
@@ -33,8 +31,7 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         [Fact]
         public void ModelGivesNamesValuesLinesAndTexts()
         {
-            var reader = new LDFReader(new MemoryStream(Encoding.UTF8.GetBytes(Text)), null, "en");
-            Container model = reader.Model;
+            Container model = Ldf.Read(Text).Model;
 
             Assert.Equal(string.Empty, model.FindProperty("LIN_description_file").Value);
             Container.Prop version = model.FindProperty("LIN_protocol_version");
