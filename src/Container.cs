@@ -70,9 +70,10 @@ namespace Vector.FileEditors.LINConsistencyChecker
             Name = string.Empty;
             text = ldfText ?? string.Empty;
             isValid = true;
-            List<Token> tokens = Tokenize(text);
+            string clean = StripComments(text);
+            List<Token> tokens = Tokenize(clean);
             int pos = 0;
-            ParseBody(this, tokens, ref pos, StripComments(text));
+            ParseBody(this, tokens, ref pos, clean);
         }
 
         private Container(string name, int line)
@@ -169,9 +170,11 @@ namespace Vector.FileEditors.LINConsistencyChecker
             return clean.ToString();
         }
 
-        private static List<Token> Tokenize(string source)
+        /// <summary>
+        /// Splits the text, its comments already blanked, into tokens with their 0-based lines.
+        /// </summary>
+        private static List<Token> Tokenize(string clean)
         {
-            string clean = StripComments(source);
             List<Token> tokens = new List<Token>();
             int line = 0;
             for (int i = 0; i < clean.Length; )
