@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Vector.COMdbLib;
 using System.Linq;
 
@@ -33,14 +34,15 @@ namespace Vector.FileEditors.LINConsistencyChecker
                         Container cTable = scheduleTables.FindContainer(LINFormat.GetOrginalName(sTable.Name, ldf));
                         if (cTable != null && cTable.IsValid())
                         {
-                            // Each slot type looks up only the first matching command block in the
-                            // table, so a table with several slots of one type checks that block
-                            // once per slot and may report it repeatedly.
+                            // Counts the slots of each type, so the n-th slot of a type is
+                            // matched to the n-th command block of its keyword in the table.
+                            Dictionary<LINScheduleTableSlotType, int> d_cache = new Dictionary<LINScheduleTableSlotType, int>();
                             foreach (ILINScheduleTableSlot slot in sTable.Slots)
                             {
+                                d_cache[slot.SlotType] = d_cache.GetValueOrDefault(slot.SlotType) + 1;
                                 if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_NAD)
                                 {
-                                    Container cAssignNAD = cTable.FindContainer(CheckerResources.KeywordLDFAssignNAD);
+                                    Container cAssignNAD = cTable.FindContainer(CheckerResources.KeywordLDFAssignNAD, d_cache[slot.SlotType]);
                                     // An assign NAD block with empty text is not checked at all,
                                     // so it raises no error under any version.
                                     if (cAssignNAD != null && cAssignNAD.IsValid() && !string.IsNullOrEmpty(cAssignNAD.GetText()))
@@ -97,7 +99,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID_RANGE)
                                 {
-                                    Container cRangeSlot = cTable.FindContainer(CheckerResources.KeywordLDFAssignFrameIdRange);
+                                    Container cRangeSlot = cTable.FindContainer(CheckerResources.KeywordLDFAssignFrameIdRange, d_cache[slot.SlotType]);
                                     // For the remaining slot types only the keyword is tested
                                     // against the version; their arguments are not counted.
                                     if (cRangeSlot != null && cRangeSlot.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFAssignFrameIdRange, ldf))
@@ -110,7 +112,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID)
                                 {
-                                    Container cSlot = cTable.FindContainer(CheckerResources.KeywordLDFAssignFrameId);
+                                    Container cSlot = cTable.FindContainer(CheckerResources.KeywordLDFAssignFrameId, d_cache[slot.SlotType]);
                                     // An absent or invalid block is skipped silently, so only
                                     // present commands can be reported.
                                     if (cSlot != null && cSlot.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFAssignFrameId, ldf))
@@ -123,7 +125,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_CONDITIONAL_CHANGE_NAD)
                                 {
-                                    Container cCondNAD = cTable.FindContainer(CheckerResources.KeywordLDFConditionalChangeNAD);
+                                    Container cCondNAD = cTable.FindContainer(CheckerResources.KeywordLDFConditionalChangeNAD, d_cache[slot.SlotType]);
                                     if (cCondNAD != null && cCondNAD.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFConditionalChangeNAD, ldf))
                                     {
                                         SubmitError(cCondNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
@@ -134,7 +136,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_DATA_DUMP)
                                 {
-                                    Container cDataDump = cTable.FindContainer(CheckerResources.KeywordLDFDataDump);
+                                    Container cDataDump = cTable.FindContainer(CheckerResources.KeywordLDFDataDump, d_cache[slot.SlotType]);
                                     if (cDataDump != null && cDataDump.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFDataDump, ldf))
                                     {
                                         SubmitError(cDataDump.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
@@ -145,7 +147,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_FREE_FORMAT)
                                 {
-                                    Container cFreeFormat = cTable.FindContainer(CheckerResources.KeywordLDFFreeFormat);
+                                    Container cFreeFormat = cTable.FindContainer(CheckerResources.KeywordLDFFreeFormat, d_cache[slot.SlotType]);
                                     if (cFreeFormat != null && cFreeFormat.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFFreeFormat, ldf))
                                     {
                                         SubmitError(cFreeFormat.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
@@ -156,7 +158,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_SAVE_CONFIGURATION)
                                 {
-                                    Container cSaveConfiguration = cTable.FindContainer(CheckerResources.KeywordLDFSaveConfiguration);
+                                    Container cSaveConfiguration = cTable.FindContainer(CheckerResources.KeywordLDFSaveConfiguration, d_cache[slot.SlotType]);
                                     if (cSaveConfiguration != null && cSaveConfiguration.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFSaveConfiguration, ldf))
                                     {
                                         SubmitError(cSaveConfiguration.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
@@ -168,7 +170,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_UNASSIGN_FRAME_ID)
                                 {
                                     // Slot types not listed here pass without any check.
-                                    Container cUnassignFrameID = cTable.FindContainer(CheckerResources.KeywordLDFUnassignFrameID);
+                                    Container cUnassignFrameID = cTable.FindContainer(CheckerResources.KeywordLDFUnassignFrameID, d_cache[slot.SlotType]);
                                     if (cUnassignFrameID != null && cUnassignFrameID.IsValid() && !LINFormat.IsValidKeyword(CheckerResources.KeywordLDFUnassignFrameID, ldf))
                                     {
                                         SubmitError(cUnassignFrameID.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Vector.COMdbLib;
 using static Vector.FileEditors.LINConsistencyChecker.XmlReader;
 
@@ -47,14 +48,18 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 {
                     continue;
                 }
+                // Counts the slots of each type, so the n-th slot of a type is matched to the
+                // n-th command block of its keyword in the table.
+                Dictionary<LINScheduleTableSlotType, int> d_cache = new Dictionary<LINScheduleTableSlotType, int>();
                 foreach (ILINScheduleTableSlot schedSlot in schedTable.Slots)
                 {
+                    d_cache[schedSlot.SlotType] = d_cache.GetValueOrDefault(schedSlot.SlotType) + 1;
                     var nadSlot = (schedSlot as IAssignNADSlot);
                     //NAD params
                     if (nadSlot != null)
                     {
                         // Assign-NAD parameters are checked only on LIN 2.0 buses.
-                        Container nadContainer = schedTableModel.FindContainer(LINFormat.GetOrginalName(CheckerResources.KeywordLDFAssignNAD, ldf));
+                        Container nadContainer = schedTableModel.FindContainer(LINFormat.GetOrginalName(CheckerResources.KeywordLDFAssignNAD, ldf), d_cache[schedSlot.SlotType]);
                         if (nadContainer != null && nadContainer.IsValid() &&
                             CheckerDatabase.LINBus(ldf) != null && CheckerDatabase.LINBus(ldf).ProtocolVersion == CheckerResources.KeywordLIN20ProtocolVersion)
                         {
@@ -169,7 +174,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                     var freeSlot = (schedSlot as IFreeFormatSlot);
                     if (freeSlot != null)
                     {
-                        Container freeSlotContainer = schedTableModel.FindContainer(LINFormat.GetOrginalName(CheckerResources.KeywordLDFFreeFormat, ldf));
+                        Container freeSlotContainer = schedTableModel.FindContainer(LINFormat.GetOrginalName(CheckerResources.KeywordLDFFreeFormat, ldf), d_cache[schedSlot.SlotType]);
                         if (freeSlotContainer != null && freeSlotContainer.IsValid())
                         {
                             string str = freeSlotContainer.GetText();

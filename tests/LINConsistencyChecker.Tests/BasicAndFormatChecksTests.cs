@@ -47,14 +47,14 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         [InlineData(105u, 62, "lin13.ldf", "Evt: 0x15", "Evt: Normal, 0x15")]
         [InlineData(105u, 44, "lin22.ldf", "Evt: Collision, 0x3A", "Evt: 0x3A")]
         // 106: AssignNAD arguments as of 2.1 and in 2.0 / J2602, then each command the version
-        // does not know
+        // does not know (the second of two DataDump blocks on its own line)
         [InlineData(106u, 93, "iso.ldf", "AssignNAD { Door }", "AssignNAD { 0x30, 0x2A, 0x10, 0x30 }")]
         [InlineData(106u, 90, "j2602.ldf", "AssignNAD { 0x6E, 0x1234, 0x1, 0x60 }", "AssignNAD { Motor }")]
         [InlineData(106u, 96, "lin13.ldf", "MasterReq delay", "AssignNAD { 0x20, 0x1E, 0x1, 0x20 } delay")]
         [InlineData(106u, 91, "j2602.ldf", "AssignFrameId { Motor, Motor_Status }", "AssignFrameIdRange { Motor, 0 }")]
         [InlineData(106u, 95, "lin22.ldf", "SaveConfiguration { RSM }", "AssignFrameId { RSM, RSM_Frm }")]
         [InlineData(106u, 107, "lin20.ldf", "MasterReq delay", "ConditionalChangeNAD { 0x20, 0x01, 0x03, 0x01, 0xFF, 0x22 } delay")]
-        [InlineData(106u, 107, "lin20.ldf", "MasterReq delay", "DataDump { RSM, 0x10, 0x80, 0x00, 0xFF, 0xFF } delay")]
+        [InlineData(106u, 108, "lin20.ldf", "MasterReq delay", "DataDump { RSM, 0x10, 0x80, 0x00, 0xFF, 0xFF } delay 10 ms;\n    DataDump { LSM, 0x10, 0x80, 0x00, 0xFF, 0xFF } delay")]
         [InlineData(106u, 96, "lin13.ldf", "MasterReq delay", "FreeFormat { 0x20, 0x06, 0xB2, 0x00, 0x1E, 0x00, 0x01, 0x00 } delay")]
         [InlineData(106u, 107, "lin20.ldf", "MasterReq delay", "SaveConfiguration { LSM } delay")]
         [InlineData(106u, 112, "lin21.ldf", "SaveConfiguration { RSM }", "UnassignFrameId { RSM, RSM_Evt }")]

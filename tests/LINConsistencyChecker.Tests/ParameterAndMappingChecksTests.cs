@@ -42,12 +42,12 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         [InlineData("lin21.ldf", 304u, 12, errorSeverity.warning, null, "Dimming: 8, 0", "Dimming: 8, 250")]
         [InlineData("lin21.ldf", 304u, 14, errorSeverity.warning, null, "LeftState: 8, 0", "LeftState: 8, 5")]
         // 305: LIN 2.0 AssignNAD old NAD, new NAD (126 allowed only for the old one), supplier, function;
-        // FreeFormat byte out of range and not readable
+        // FreeFormat byte out of range (in the second of two blocks) and not readable
         [InlineData("lin20.ldf", 305u, 103, errorSeverity.warning, null, "AssignNAD { 0x20,", "AssignNAD { 0x80,")]
         [InlineData("lin20.ldf", 305u, 103, errorSeverity.warning, null, "0x1, 0x20 }", "0x1, 0x7E }")]
         [InlineData("lin20.ldf", 305u, 103, errorSeverity.warning, null, "{ 0x20, 0x1E,", "{ 0x20, 0x8000,")]
         [InlineData("lin20.ldf", 305u, 103, errorSeverity.warning, null, "0x1E, 0x1, 0x20 }", "0x1E, 0x10000, 0x20 }")]
-        [InlineData("lin21.ldf", 305u, 113, errorSeverity.warning, null, "FreeFormat { 0x21,", "FreeFormat { 0x121,")]
+        [InlineData("lin21.ldf", 305u, 114, errorSeverity.warning, null, "MasterReq delay", "FreeFormat { 0x21, 0x06, 0xB6, 0x1FF, 0xFF, 0xFF, 0xFF, 0xFF } delay 20 ms;\n    MasterReq delay")]
         [InlineData("lin21.ldf", 305u, 113, errorSeverity.warning, null, "FreeFormat { 0x21, 0x06", "FreeFormat { 0x21, 0X06")]
         // 306: linear encoding minimum and maximum, logical value
         [InlineData("lin21.ldf", 306u, 124, errorSeverity.warning, null, "physical_value, 0, 200", "physical_value, -1, 200")]
