@@ -200,9 +200,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                 // The error line moves to the property that names
                                                 // this configurable frame. If several properties
                                                 // match, the last one wins. The value carries over
-                                                // to later frames and to the missing-frame loop
-                                                // below, so those reports use the last line found,
-                                                // or the section line if nothing matched.
+                                                // to later frames, or is the section line if
+                                                // nothing matched.
                                                 foreach (var prop in cfgFramesEntry.Props)
                                                 {
                                                     if (prop.Name == LINFormat.GetOrginalName(cfgFrame.LINFrame.Name, ldf))
@@ -221,7 +220,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                             }
                                             // This is the reverse check: every non-diagnostic
                                             // frame the node sends or receives must appear among
-                                            // its configurable frames.
+                                            // its configurable frames. A missing frame is
+                                            // reported on the section line.
                                             foreach (ICOMdbLib.ILINFrame frame in frames)
                                             {
                                                 bool found = false;
@@ -235,7 +235,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                 }
                                                 if (!found)
                                                 {
-                                                    SubmitError(line, CheckerResources.ErrorDescMappingMissingConfiguredFrame, string.Format(CheckerResources.ErrorDescSource_3, CheckerResources.KeywordLDFConfigurableFrames, LINFormat.GetOrginalName(frame.Name, ldf)), string.Empty, errorSeverity.warning);
+                                                    SubmitError(cfgFramesEntry.Line, CheckerResources.ErrorDescMappingMissingConfiguredFrame, string.Format(CheckerResources.ErrorDescSource_3, CheckerResources.KeywordLDFConfigurableFrames, LINFormat.GetOrginalName(frame.Name, ldf)), string.Empty, errorSeverity.warning);
                                                     success = false;
                                                 }
                                             }

@@ -69,9 +69,10 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         // 402: a response error signal of another node; one that no frame carries (a diagnostic signal)
         [InlineData("lin21.ldf", 402u, 62, errorSeverity.warning, "response_error = LeftError;", "response_error = RightError;")]
         [InlineData("lin21.ldf", 402u, 62, errorSeverity.warning, "\n\nFrames {", "\nDiagnostic_signals { DiagErr: 1, 0, LSM; }\nFrames {", "response_error = LeftError;", "response_error = DiagErr;")]
-        // 403: a configurable frame the node does not use; a frame of the node left out
+        // 403: a configurable frame the node does not use; a frame of the node left out (on the
+        // section line)
         [InlineData("lin22.ldf", 403u, 57, errorSeverity.warning, "CEM_Frm;", "RSM_Frm;")]
-        [InlineData("lin21.ldf", 403u, 68, errorSeverity.warning, "CEM_Frm;\n      CEM_Dim;\n      LSM_Frm;\n      LSM_Evt;\n      Evt;", "")]
+        [InlineData("lin21.ldf", 403u, 68, errorSeverity.warning, "CEM_Frm;\n      CEM_Dim;", "CEM_Dim;")]
         // 404: a fault state signal of another node; the response error signal as fault state signal
         [InlineData("lin21.ldf", 404u, 63, errorSeverity.warning, "fault_state_signals = LeftState;", "fault_state_signals = RightState;")]
         [InlineData("lin21.ldf", 404u, 63, errorSeverity.warning, "fault_state_signals = LeftState;", "fault_state_signals = LeftError;")]
