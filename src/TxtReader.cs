@@ -219,7 +219,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                // Remove comments
                string resultText = string.Empty;
 
-               string[] lines = SplitStringToLineArray(text); 
+               string[] lines = SplitStringToLineArray(text) ?? new string[0]; 
 
                List<string> tempLines = new List<string>();
                for (int i = 0; i < lines.Length; i++)
