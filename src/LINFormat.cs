@@ -126,11 +126,14 @@ namespace Vector.FileEditors.LINConsistencyChecker
 				if (protocolVersion == CheckerResources.KeywordLINJ2602ProtocolVersion)
 				{
 					// For J2602, character 6 of the language version is overwritten with character
-					// 6 of the protocol version before comparing. This needs a language version of
-					// at least 7 characters, otherwise the index throws.
-					char[] array = languageVersion.ToCharArray();
-					array[6] = protocolVersion[6];
-					languageVersion = new string(array);
+					// 6 of the protocol version before comparing. A language version of fewer than
+					// 7 characters is compared as it stands and does not correspond.
+					if (languageVersion.Length > 6)
+					{
+						char[] array = languageVersion.ToCharArray();
+						array[6] = protocolVersion[6];
+						languageVersion = new string(array);
+					}
 				}
 				if (protocolVersion== CheckerResources.KeywordLINOEMvariantProtocolVersion)
 				{

@@ -9,10 +9,12 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
     {
         [Theory]
         // 10: protocol version that does not exist, language version that does not exist,
-        // versions that do not correspond, a version missing (the check cannot run)
+        // versions that do not correspond (also a short language version with J2602), a version
+        // missing (the check cannot run)
         [InlineData(10u, 1, errorSeverity.warning, "lin21.ldf", "LIN_protocol_version = \"2.1\"", "LIN_protocol_version = \"2.5\"", "LIN_language_version = \"2.1\"", "LIN_language_version = \"2.5\"")]
         [InlineData(10u, 2, errorSeverity.warning, "lin13.ldf", "LIN_language_version = \"1.3\"", "LIN_language_version = \"1.4\"")]
         [InlineData(10u, 1, errorSeverity.warning, "lin22.ldf", "LIN_language_version = \"2.2\"", "LIN_language_version = \"2.1\"")]
+        [InlineData(10u, 1, errorSeverity.warning, "j2602.ldf", "LIN_language_version = \"J2602_3_1.0\"", "LIN_language_version = \"2.1\"")]
         [InlineData(10u, -1, errorSeverity.notification, "iso.ldf", "LIN_protocol_version = \"ISO17987:2015\";", "")]
         // 20: reader error (missing ';') on its line
         [InlineData(20u, 3, errorSeverity.error, "lin21.ldf", "19.2 kbps;", "19.2 kbps")]
