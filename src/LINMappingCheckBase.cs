@@ -405,7 +405,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                             }
                                             else if (CheckerDatabase.Is1xVersion(ldf))
                                             {
-                                                SubmitError(signalEntry.Line, string.Format(CheckerResources.ErrorDescMappingInvalidSignalPublisher, CheckerDatabase.ProtocolVersion(ldf)), string.Format(CheckerResources.ErrorDescSource_4, LINFormat.GetOrginalName(signal.Name, ldf), LINFormat.GetOrginalName(txNode.Name, ldf)), string.Empty, errorSeverity.warning);
+                                                SubmitError(signalEntry.Line, string.Format(CheckerResources.ErrorDescMappingInvalidSignalPublisher, CheckerDatabase.ProtocolVersion(ldf)), string.Format(CheckerResources.ErrorDescSource_4, LINFormat.GetOrginalName(signal.Name, ldf), LINFormat.GetOrginalName(txNode?.Name ?? publishedByEntry.Value, ldf)), string.Empty, errorSeverity.warning);
                                                 success = false;
                                             }
                                         }

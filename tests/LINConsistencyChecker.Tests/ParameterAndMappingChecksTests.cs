@@ -81,9 +81,11 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         [InlineData("lin21.ldf", 405u, 11, errorSeverity.warning, "LightReq: 8, 0, CEM, LSM,", "LightReq: 8, 0, CEM, CEM,")]
         [InlineData("lin21.ldf", 405u, 12, errorSeverity.warning, "Dimming: 8, 0, CEM, LSM;", "Dimming: 8, 0, CEM;")]
         // 405: a byte array published or subscribed by a LIN 1.3 slave, a byte array in a LIN 1.3 file
+        // (also one whose publisher is no node of the model)
         [InlineData("lin22.ldf", 405u, 17, errorSeverity.warning, "\"2.2\";\n    configured_NAD = 0x21;", "\"1.3\";\n    configured_NAD = 0x21;")]
         [InlineData("lin22.ldf", 405u, 17, errorSeverity.warning, "\"2.2\";\n    configured_NAD = 0x20;", "\"1.3\";\n    configured_NAD = 0x20;", "{1, 2}, RSM, CEM;", "{1, 2}, RSM, LSM;")]
         [InlineData("lin13.ldf", 405u, 12, errorSeverity.warning, "Dimming: 8, 0,", "Dimming: 8, {0},")]
+        [InlineData("lin13.ldf", 405u, 12, errorSeverity.warning, "Dimming: 8, 0, CEM,", "Dimming: 8, {0}, XYZ,", "CEM_Frm: 0x10, CEM,", "CEM_Frm: 0x10, XYZ,")]
         // 406: a signal in the first byte of an associated frame; two associated frames of one publisher
         [InlineData("lin21.ldf", 406u, 53, errorSeverity.warning, "LeftEvent, 8;", "LeftEvent, 0;")]
         [InlineData("lin21.ldf", 406u, 53, errorSeverity.warning, "RSM_Evt: 0x31, RSM,", "RSM_Evt: 0x31, LSM,")]
