@@ -475,9 +475,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                             // on the check.
                                             MinFrameTime(slot.LINFrame, ldf);
                                             double maxFrameTime = MaxFrameTime(slot.LINFrame, ldf);
-                                            // lmn is dereferenced here without the null check
-                                            // guarding the block above.
-                                            double jitter = lmn.Jitter;
+                                            // Without a master there is no jitter to add.
+                                            double jitter = null != lmn ? lmn.Jitter : 0;
                                             // The slot must be strictly longer than the worst-case
                                             // frame time plus master jitter. For example, at 19200
                                             // baud, an 8-byte frame with a 40% tolerance gives

@@ -50,5 +50,12 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         {
             Ldf.AssertFinding(Ldf.Check(file, oldText, newText), uid, line);
         }
+
+        [Fact]
+        public void ScheduleTablesAreCheckedWithoutAMaster()
+        {
+            var errors = Ldf.Check("lin21.ldf", "  Master: CEM, 5 ms, 0.1 ms;", "", "RSM_Evt delay", "RSM_Frm delay");
+            Ldf.AssertFinding(errors, 201u, 102);
+        }
     }
 }
