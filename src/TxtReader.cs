@@ -150,9 +150,16 @@ namespace Vector.FileEditors.LINConsistencyChecker
                          // Every piece keeps the index of the physical line it came from, which is
                          // the line number reported later.
                          string[] splittedLines = line.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                         // The rest of a line after "//" is comment, braces and "/*" included, and
+                         // is left out; only "*/" is kept, as it still ends a block comment.
+                         bool lineComment = false;
                          foreach (var splittedLine in splittedLines)
                          {
-                              tempLines.Add(new Tuple<string, int>(splittedLine, lineCounter));
+                              lineComment = (lineComment || splittedLine.StartsWith(@"//")) && splittedLine != @"*/";
+                              if (!lineComment)
+                              {
+                                   tempLines.Add(new Tuple<string, int>(splittedLine, lineCounter));
+                              }
                          }
 
                     }
@@ -252,9 +259,14 @@ namespace Vector.FileEditors.LINConsistencyChecker
                          line = line.Replace("\t", " ");
                     }
                     string[] splittedLines = line.Split(new string[] { "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                    bool lineComment = false;
                     foreach (var splittedLine in splittedLines)
                     {
-                         tempLines.Add(splittedLine);
+                         lineComment = (lineComment || splittedLine.StartsWith(@"//")) && splittedLine != @"*/";
+                         if (!lineComment)
+                         {
+                              tempLines.Add(splittedLine);
+                         }
                     }
                }
 

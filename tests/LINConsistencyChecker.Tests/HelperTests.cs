@@ -7,7 +7,7 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
         const string IsoText =
             "/* an ISO file */\n" +
             "LIN_description_file;\n" +
-            "LIN_protocol_version = \"ISO17987:2015\"; // the protocol\n" +
+            "LIN_protocol_version = \"ISO17987:2015\"; // the protocol {\n" +
             "LIN_language_version = \"ISO17987:2015\";\n" +
             "LIN_speed = 19.2 kbps;\n" +
             "Nodes {\n" +
@@ -31,7 +31,7 @@ namespace Vector.FileEditors.LINConsistencyChecker.Tests
             Assert.Equal(5, txt.FindMainSection("Nodes"));
             Assert.Equal(9, txt.FindMainSection("Node_attributes"));
             Assert.Contains("configurable_frames { F1; }", txt.FindSectionText("Node_attributes"));
-            Assert.Equal("A;  B", txt.RemoveComments("A; // comment\n/* block */ B { C; }"));
+            Assert.Equal("A;  B", txt.RemoveComments("A; // comment /* {\n/* block */ B { C; }"));
         }
 
         [Fact]
