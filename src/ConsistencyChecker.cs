@@ -313,20 +313,27 @@ namespace Vector.FileEditors.LINConsistencyChecker
             while (enumErr.MoveNext())
             {
                 uint actUid = enumErr.Current.SourceCheckUid;
-                // A new group starts only when the UID changes to one not yet recorded, and the
-                // zero UID check keeps the first finding from being closed as a group.
-                if (lastUId != actUid && lastUId != 0 && !orderedErrors.ContainsKey(actUid))
+                // A run of findings is closed as a group whenever the UID changes, and the zero
+                // UID check keeps the first finding from being closed as a group.
+                if (lastUId != actUid && lastUId != 0)
                 {
-                    // If a UID already recorded appears again after another, its findings join the
-                    // current run; if that run's UID is later added again, Add throws.
-                    orderedErrors.Add(lastUId, new List<ILINCheckError>(errorsList));
-                    orderUIds.Add(lastUId);
+                    // A UID already recorded that appears again after another adds this run to
+                    // its group.
+                    if (orderedErrors.ContainsKey(lastUId))
+                        orderedErrors[lastUId].AddRange(errorsList);
+                    else
+                    {
+                        orderedErrors.Add(lastUId, new List<ILINCheckError>(errorsList));
+                        orderUIds.Add(lastUId);
+                    }
                     errorsList = new List<ILINCheckError>();
                 }
                 lastUId = actUid;
                 errorsList.Add(enumErr.Current);
             }
-            if (errorsList.Count > 0)
+            if (errorsList.Count > 0 && orderedErrors.ContainsKey(lastUId))
+                orderedErrors[lastUId].AddRange(errorsList);
+            else if (errorsList.Count > 0)
             {
                 orderedErrors.Add(lastUId, new List<ILINCheckError>(errorsList));
                 orderUIds.Add(lastUId);
