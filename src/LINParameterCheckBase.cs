@@ -24,6 +24,17 @@ namespace Vector.FileEditors.LINConsistencyChecker
         }
 
         /// <summary>
+        /// Reads a hexadecimal number written with its "0x" prefix; false for any other text.
+        /// </summary>
+        protected static bool TryParseHex(string text, out double value)
+        {
+            int hexValue = 0;
+            bool parsed = text.StartsWith("0x") && int.TryParse(text.Substring(2), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out hexValue);
+            value = hexValue;
+            return parsed;
+        }
+
+        /// <summary>
         /// True when the value satisfies the constraint, or when no constraint could be built.
         /// </summary>
         protected static bool RunHelper(T value, ParameterConstraint<T> constraint)

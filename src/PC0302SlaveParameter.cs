@@ -481,9 +481,11 @@ namespace Vector.FileEditors.LINConsistencyChecker
 					{
 						if (propMessageIDRange.Value.Contains("0x"))
 						{
-							// Convert.ToInt32 throws on malformed hex instead of falling back to
-							// -1.
-							value = System.Convert.ToInt32(propMessageIDRange.Value, 16);
+							// Malformed hex falls back to -1.
+							if (!TryParseHex(propMessageIDRange.Value, out value))
+							{
+								value = -1;
+							}
 						}
 						else if (!TryParseDouble(propMessageIDRange.Value, out value))
 						{

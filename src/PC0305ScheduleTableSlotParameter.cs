@@ -213,12 +213,11 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         double dataByteValue = 0;
                                         bool tryParse = false;
                                         // Entries containing "0x" are read as hexadecimal;
-                                        // Convert.ToInt32 throws on text that is not hex digits
-                                        // after the prefix.
+                                        // one that is not hex digits after the prefix is
+                                        // reported as not readable.
                                         if (b.Trim().Contains("0x"))
                                         {
-                                            dataByteValue = System.Convert.ToInt32(b.Trim(), 16);
-                                            tryParse = true;
+                                            tryParse = TryParseHex(b.Trim(), out dataByteValue);
                                         }
                                         else if (TryParseDouble(b.Trim(), out dataByteValue))
                                         {
