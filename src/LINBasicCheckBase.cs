@@ -81,14 +81,16 @@ namespace Vector.FileEditors.LINConsistencyChecker
         bool isSupportedLanguageVersion = false;
         string[] validLanguageVersion = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameValidLanguageVersions);
         string[] supportedLanguageVersion = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameSupportedLanguageVersions);
-        // Sort throws on a null list, so the null tests further down come too late to guard it.
-        System.Array.Sort(validLanguageVersion);
+        // Without a list the check is reported as failed further down.
+        if (validLanguageVersion != null)
+          System.Array.Sort(validLanguageVersion);
 
         bool isValidProtocolVersion = false;
         bool isSupportedProtocolVersion = false;
         string[] validProtocolVersion = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameValidProtocolVersions);
         string[] supportedProtocolVersion = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameSupportedProtocolVersions);
-        System.Array.Sort(validProtocolVersion);
+        if (validProtocolVersion != null)
+          System.Array.Sort(validProtocolVersion);
 
         if (null != ldf
             && null != languageVersionProperty
