@@ -108,9 +108,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
                                 foreach (ILINUnconditionalFrame associatedFrame in spoframe.AssociatedFrames)
                                 {
-                                    // This tests the sporadic frame's TxNodes for null but reads
-                                    // Count on the associated frame's TxNodes.
-                                    if ((spoframe.TxNodes != null)
+                                    if ((associatedFrame.TxNodes != null)
                                             && (1 == associatedFrame.TxNodes.Count))
                                     {
                                         // Each frame associated with a sporadic frame must be
