@@ -25,7 +25,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
             ParameterConstraint<double> minSizeValueScalar = null;
             string[] dataList = null;
 
-            dataList = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameValidEncodingTypeParam);
+            dataList = ldf?.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameValidEncodingTypeParam);
             double scalarStart, scalarEnd;
             if (dataList != null &&
                 2 == dataList.Length &&
