@@ -119,13 +119,13 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
             bool allChecksSucceeded = true;
 
+            // Each run replaces the findings of the previous one, also a run that cannot start.
+            errorList.Clear();
+
             if (!ldfReader.IsInitialized)
             {
                 return false;
             }
-
-            // Each run replaces the findings of the previous one.
-            errorList.Clear();
 
             List<LINCheckBase> checkList;
             // The builder may add its own entries to the error list while building.
@@ -260,7 +260,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
             if (AppDomain.CurrentDomain.ShadowCopyFiles == true)
             {
                 Uri Path = new Uri(assemb.CodeBase);
-                return Path.LocalPath;
+                return System.IO.Path.GetDirectoryName(Path.LocalPath);
             }
             else
             {
