@@ -88,7 +88,10 @@ namespace Vector.FileEditors.LINConsistencyChecker
                string resultText = string.Empty;
                if (!string.IsNullOrEmpty(text))
                {
+                    int significantCount = significantLines.Count;
                     Tuple<string, int>[] formattedLines = GetFormattedList(text);
+                    // The pieces of another text are no significant lines of this one.
+                    significantLines.RemoveRange(significantCount, significantLines.Count - significantCount);
                     if (formattedLines != null)
                     {
                          foreach (var line in formattedLines)
