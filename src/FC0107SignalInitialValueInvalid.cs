@@ -28,8 +28,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                     Container signalContainer = signalsContainer.FindContainer(LINFormat.GetOrginalName(signal.Name, ldf));
                     if (signalContainer != null && signalContainer.IsValid())
                     {
-                        // Both stay 0 when the initial value is missing or empty, and signalSize
-                        // also stays 0 when the size cannot be parsed.
+                        // count stays 0 when the initial value is missing or empty, and signalSize
+                        // stays 0 when the size cannot be parsed.
                         double count = 0;
                         double signalSize = 0;
                         Container.Prop pInitialValue = signalContainer.FindProperty(CheckerResources.KeywordLINInitValue);
@@ -38,12 +38,12 @@ namespace Vector.FileEditors.LINConsistencyChecker
                         {
                             // Counts entries, not commas: "0, 0, 0" gives 3.
                             count = pInitialValue.Value.Split(',').Length;
-                            if (pSignalSize != null)
-                            {
-                                // A fixed English culture makes the dot the decimal separator
-                                // whatever the machine's locale; a failed parse leaves 0.
-                                double.TryParse(pSignalSize.Value, NumberStyles.Number, CultureInfo.CreateSpecificCulture("en"), out signalSize);
-                            }
+                        }
+                        if (pSignalSize != null)
+                        {
+                            // A fixed English culture makes the dot the decimal separator
+                            // whatever the machine's locale; a failed parse leaves 0.
+                            double.TryParse(pSignalSize.Value, NumberStyles.Number, CultureInfo.CreateSpecificCulture("en"), out signalSize);
                         }
                         if (signal.LDFSignalSpecialValues.IsByteArray)
                         {
