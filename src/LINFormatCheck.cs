@@ -125,9 +125,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
             var result = true;
             if (ldf != null && ldf.Model != null)
             {
-                // Keywords not valid for the file's protocol version are not required, even if the
-                // rule set marks them mandatory.
-                if (LINFormat.IsValidKeyword(keyword, ldf) == true)
+                // Keywords not mandatory for the file's protocol version are not required, even if
+                // the rule set marks them mandatory for another version.
+                if (LINFormat.IsValidKeyword(keyword, ldf, CheckerDatabase.ProtocolVersion(ldf), true) == true)
                 {
                     var container = ldf.Model.FindProperty(keyword);
                     if (container == null || container.IsValid() == false)
@@ -152,7 +152,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
             var result = true;
             if (ldf != null && ldf.Model != null)
             {
-                if (LINFormat.IsValidKeyword(keyword, ldf) == true)
+                if (LINFormat.IsValidKeyword(keyword, ldf, CheckerDatabase.ProtocolVersion(ldf), true) == true)
                 {
                     var container = ldf.Model.FindContainer(keyword);
                     if (container == null || container.IsValid() == false)
