@@ -133,15 +133,14 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
             uint executedChecks = 0;
             uint failedChecks = 0; // errors (not warnings)
-            // Disabled checks are subtracted so progress reaches 100 with the enabled count; e.g.
+            // Only enabled checks are counted so progress reaches 100 with the enabled count; e.g.
             // 3 of 4 enabled checks gives 33, 66, 100.
-            int allChecks = checkList.Count;
+            int allChecks = checkList.FindAll(check => check.isEnabled).Count;
 
             foreach (LINCheckBase check in checkList)
             {
                 if (!check.isEnabled)
                 {
-                    allChecks--;
                     continue;
                 }
 
