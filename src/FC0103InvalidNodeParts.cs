@@ -16,7 +16,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
         internal override bool Run(LDFReader ldf)
         {
-            bool temp =true;
+            bool result =true;
             
             // Nodes are only examined for LIN 2.x and ISO files; other versions return true
             // without touching the model, even when it is null.
@@ -46,7 +46,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         string.Empty);
                             // Results are collected with false sticky across all nodes, so every
                             // fault in the file is reported instead of stopping at the first.
-                            temp =false;
+                            result =false;
                         }
                     }
                     #endregion
@@ -70,13 +70,13 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         // Each property name is checked against the keyword list
                                         // of the slave's own declared protocol, not the file's
                                         // language version.
-                                        temp &= IsPartInvalid(prop.Name, prop.Value, prop.Line, LINFormat.GetOrginalName(slave.Name, ldf), ldf,pType.Value);
+                                        result &= IsPartValid(prop.Name, prop.Value, prop.Line, LINFormat.GetOrginalName(slave.Name, ldf), ldf,pType.Value);
                                     }
                                     foreach (Container section in cSlave.Containers)
                                     {
                                         // Sections are checked by name only; their contents are
                                         // checked below only when the section itself is valid.
-                                        temp &= IsPartInvalid(section.Name, section.Line, LINFormat.GetOrginalName(slave.Name, ldf), ldf,pType.Value);
+                                        result &= IsPartValid(section.Name, section.Line, LINFormat.GetOrginalName(slave.Name, ldf), ldf,pType.Value);
                                         if (section.IsValid())
                                         {
                                             foreach (Container.Prop prop in section.Props)
@@ -90,7 +90,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                     SubmitError(prop.Line, string.Format(CheckerResources.ErrorDescrFormatMessageIDsConfigurableFrames, pType.Value),
                                                                 string.Format(CheckerResources.ErrorDescSource_3, CheckerResources.KeywordLDFConfigurableFrames, LINFormat.GetOrginalName(prop.Name, ldf)),
                                                                 string.Empty);
-                                                    temp =false;
+                                                    result =false;
                                                     // Skips the 2.0 test below so one entry never raises
                                                     // both errors.
                                                     continue;
@@ -103,7 +103,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                     SubmitError(prop.Line, CheckerResources.ErrorDescrFormatMessageIDsMissingConfigurableFrames,
                                                     string.Format(CheckerResources.ErrorDescSource_3, CheckerResources.KeywordLDFConfigurableFrames, LINFormat.GetOrginalName(prop.Name, ldf)),
                                                                   string.Empty);
-                                                    temp =false;
+                                                    result =false;
                                                 }
                                                 
                                             }
@@ -118,38 +118,38 @@ namespace Vector.FileEditors.LINConsistencyChecker
             }
             else
             {
-                temp = CheckFailed();
+                result = CheckFailed();
             }
             }
-            return temp;
+            return result;
         }
 
         /// <summary>
         /// check for invalid node attribute (master or slave)
         /// </summary>
-        private bool IsPartInvalid(string name, string value, int line, string nodeName, LDFReader ldf, string version)
+        private bool IsPartValid(string name, string value, int line, string nodeName, LDFReader ldf, string version)
         {
-            bool temp =true;
+            bool result =true;
             if (!LINFormat.IsValidKeyword(name, ldf, version, false))
             {
                 SubmitError(line, string.Format(CheckerResources.ErrorDescFormatInvalidNodeProperty, version), string.Format(CheckerResources.ErrorDescSource_2, nodeName, name), string.Empty);
-                temp =false;
+                result =false;
             }
-            return temp;
+            return result;
         }
 
         /// <summary>
         /// check for invalid node attribute (master or slave)
         /// </summary>
-        private bool IsPartInvalid(string name, int line, string nodeName, LDFReader ldf, string version)
+        private bool IsPartValid(string name, int line, string nodeName, LDFReader ldf, string version)
         {
-            bool temp = true;
+            bool result = true;
                 if (!LINFormat.IsValidKeyword(name, ldf, version, false))
                 {
                     SubmitError(line, string.Format(CheckerResources.ErrorDescFormatInvalidNodeProperty, version), string.Format(CheckerResources.ErrorDescSource_2, nodeName, name), string.Empty);
-                    temp =false;
+                    result =false;
                 }
-                return temp;
+                return result;
         }
     }
 

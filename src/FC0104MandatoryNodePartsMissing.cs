@@ -21,7 +21,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
         /// </summary>
         internal override bool Run(LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
             // Only keywords marked mandatory with the node attributes section as parent are
             // checked; a keyword that is neither property nor section type is ignored.
             foreach (XmlReader.Keyword key in ldf.XmlReader.Keywords)
@@ -32,24 +32,24 @@ namespace Vector.FileEditors.LINConsistencyChecker
                     {
                         // Each mandatory keyword walks every slave again, so one slave can raise
                         // several errors, one per missing keyword.
-                        temp &= IsPropertyMissing(key.Name, ldf);
+                        result &= IsPropertyPresent(key.Name, ldf);
                     }
                     if (key.Type == XmlReader.KeywordType.Section)
                     {
-                        temp &= IsSectionMissing(key.Name, ldf);
+                        result &= IsSectionPresent(key.Name, ldf);
                     }
                 }
             }
-            return temp;
+            return result;
         }
 
 
         /// <summary>
         /// check for missing mandatory node attributes (master or slave)
         /// </summary>
-        private bool IsPropertyMissing(string keyword, LDFReader ldf)
+        private bool IsPropertyPresent(string keyword, LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
             if (ldf != null && ldf.Model != null)
             {
                 COMdbLib.ILINSlaveNodeSet slaves = CheckerDatabase.Slaves(ldf);
@@ -77,7 +77,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                        SubmitError(cSlave.Line, CheckerResources.ErrorDescFormatMissingMainProperty,
                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(slave.Name, ldf), keyword),
                                                 string.Empty);
-                                        temp =false;
+                                        result =false;
                                     }
                                 }
                             }
@@ -89,17 +89,17 @@ namespace Vector.FileEditors.LINConsistencyChecker
             {
                 // Reached only when the reader or model is null; it then replaces the result for
                 // this keyword.
-                temp = CheckFailed();
+                result = CheckFailed();
             }
-            return temp;
+            return result;
         }
 
         /// <summary>
         /// check for missing mandatory node attributes (master or slave)
         /// </summary>
-        private bool IsSectionMissing(string keyword, LDFReader ldf)
+        private bool IsSectionPresent(string keyword, LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
 
             if (ldf != null)
             {
@@ -125,7 +125,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     SubmitError(cSlave.Line, CheckerResources.ErrorDescFormatMissingMainSection,
                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(slave.Name, ldf), keyword),
                                                 string.Empty);
-                                    temp = false;
+                                    result = false;
                                 }
                             }
                         }
@@ -134,9 +134,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
             }
             else
             {
-                temp = CheckFailed();
+                result = CheckFailed();
             }
-            return temp;
+            return result;
         }
 
     }

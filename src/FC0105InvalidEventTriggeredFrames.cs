@@ -14,7 +14,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
         internal override bool Run(LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
             if (ldf != null && ldf.Model != null)
             {
                 Container container = ldf.Model.FindContainer(CheckerResources.KeywordLDFEventTriggeredFrames);
@@ -35,7 +35,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 SubmitError(etfContainer.Line, string.Format(CheckerResources.ErrorDescFormatInvalidETFProperty, CheckerDatabase.ProtocolVersion(ldf)),
                                         string.Format(CheckerResources.ErrorDescSource_4, LINFormat.GetOrginalName(etf.Name, ldf), LINFormat.GetOrginalName(etf.CollisionResolvingScheduleTable.Name, ldf)),
                                         string.Empty);
-                                temp = false;
+                                result = false;
                             }
                             // Above LIN 2.0 the table is required, so a missing one is reported as
                             // a missing property.
@@ -44,7 +44,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 SubmitError(etfContainer.Line, CheckerResources.ErrorDescFormatMissingMainProperty,
                                         string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(etf.Name, ldf), CheckerResources.KeywordLINCollisionResolutionTable),
                                         string.Empty);
-                                temp = false;
+                                result = false;
                             }
                         }
                     }
@@ -52,9 +52,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
             }
             else
             {
-                temp = CheckFailed();
+                result = CheckFailed();
             }
-            return temp;
+            return result;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
         internal override bool Run(LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
             if (ldf != null && ldf.Model != null)
             {
                 Container scheduleTables = ldf.Model.FindContainer(CheckerResources.KeywordLDFScheduleTables);
@@ -65,7 +65,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                 SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
                                                                 string.Empty);
-                                                temp = false;
+                                                result = false;
                                             }
                                         }
                                             // In LIN 2.x and ISO 17987-x the argument list must hold three commas
@@ -76,7 +76,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                 SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
                                                                 string.Empty);
-                                                temp = false;
+                                                result = false;
                                             }
                                         }
                                         else
@@ -84,7 +84,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                             SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                             string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
                                                             string.Empty);
-                                            temp = false;
+                                            result = false;
 
                                         }
                                         }
@@ -92,7 +92,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         { SubmitError(cAssignNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignNAD),
                                                                 string.Empty);
-                                            temp = false;
+                                            result = false;
                                         }
 
                                     }
@@ -107,7 +107,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cRangeSlot.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignFrameIdRange),
                                                                 string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_ASSIGN_FRAME_ID)
@@ -120,7 +120,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cSlot.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                             string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFAssignFrameId),
                                             string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_CONDITIONAL_CHANGE_NAD)
@@ -131,7 +131,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cCondNAD.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFConditionalChangeNAD),
                                                                 string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_DATA_DUMP)
@@ -142,7 +142,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cDataDump.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFDataDump),
                                                                 string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_FREE_FORMAT)
@@ -153,7 +153,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cFreeFormat.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFFreeFormat),
                                                                 string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_SAVE_CONFIGURATION)
@@ -164,7 +164,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cSaveConfiguration.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFSaveConfiguration),
                                                                 string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 }
                                 else if (slot.SlotType == LINScheduleTableSlotType.LIN_SCHEDULE_TABLE_SLOT_UNASSIGN_FRAME_ID)
@@ -176,7 +176,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(cUnassignFrameID.Line, string.Format(CheckerResources.ErrorDescFormatInvalidSlot, CheckerDatabase.ProtocolVersion(ldf)),
                                                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(sTable.Name, ldf), CheckerResources.KeywordLDFUnassignFrameID),
                                                                 string.Empty);
-                                        temp = false;
+                                        result = false;
                                     }
                                 } 
                             }
@@ -186,9 +186,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
             }
             else
             {
-                temp = CheckFailed();
+                result = CheckFailed();
             }
-            return temp;
+            return result;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
         internal override bool Run(LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
             // The model is read without a null test, so this check needs a loaded model.
             COMdbLib.ISignalSet signals = CheckerDatabase.Signals(ldf);
             Container signalsContainer = ldf.Model.FindContainer(CheckerResources.KeywordLDFSignals);
@@ -56,7 +56,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 SubmitError(signalContainer.Line, CheckerResources.ErrorDescFormatInvalidInitialValue, 
                                     string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(signal.Name, ldf), CheckerResources.KeywordLINInitValue),
                                                                     string.Empty);
-                                temp = false;
+                                result = false;
                             }
                         }
                         else if (count > 1)
@@ -64,12 +64,12 @@ namespace Vector.FileEditors.LINConsistencyChecker
                             SubmitError(signalContainer.Line, CheckerResources.ErrorDescFormatInvalidInitialValue, 
                                 string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(signal.Name, ldf), CheckerResources.KeywordLINInitValue),
                                                                 string.Empty);
-                            temp = false;
+                            result = false;
                         }
                     }
                 }
             }
-            return temp;
+            return result;
         }
     }
 }

@@ -15,21 +15,21 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
         internal override bool Run(LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
             // Only SAE J2602 files are checked; all others pass.
             if (CheckerDatabase.IsJ2602(ldf))
             {
-                temp &= IsSectionMissingConsideringNAD(CheckerResources.KeywordLDFConfigurableFrames, ldf);
+                result &= IsSectionPresentConsideringNAD(CheckerResources.KeywordLDFConfigurableFrames, ldf);
             }
-            return temp;
+            return result;
         }
         /// <summary>
         /// Like the general missing section check, but limited to slaves whose configured NAD is
         /// 0x6E, and with no test of whether the keyword is valid for the slave's version.
         /// </summary>
-        private bool IsSectionMissingConsideringNAD(string keyword, LDFReader ldf)
+        private bool IsSectionPresentConsideringNAD(string keyword, LDFReader ldf)
         {
-            bool temp = true;
+            bool result = true;
 
             if (ldf != null)
             {
@@ -58,7 +58,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                             SubmitError(cSlave.Line, CheckerResources.ErrorDescFormatMissingMainSection,
                                                         string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(slave.Name, ldf), keyword),
                                                         string.Empty);
-                                            temp = false;
+                                            result = false;
                                         }
                                     }
                                 }
@@ -70,9 +70,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
             }
             else
             {
-                temp = CheckFailed();
+                result = CheckFailed();
             }
-            return temp;
+            return result;
         }
 
     }

@@ -44,16 +44,16 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
             foreach (var container in ldf.Model.Containers)
             {
-                result &= IsPartInvalid(container.Name, container.Line, ldf);
+                result &= IsPartValid(container.Name, container.Line, ldf);
             }
             foreach (var property in ldf.Model.Props)
             {
-                result &= IsPartInvalid(property.Name, property.Value, property.Line, ldf);
+                result &= IsPartValid(property.Name, property.Value, property.Line, ldf);
             }
             return result;
         }
 
-        private bool IsPartInvalid(String name, int line, LDFReader ldf)
+        private bool IsPartValid(String name, int line, LDFReader ldf)
         {
             bool result = true;
             // Nameless parts and parts without a positive line number are skipped.
@@ -67,7 +67,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
             return result;
         }
 
-        private bool IsPartInvalid(String name, string value, int line, LDFReader ldf)
+        private bool IsPartValid(String name, string value, int line, LDFReader ldf)
         {
             bool result = true;
             if (string.IsNullOrEmpty(name) == false &&
@@ -109,18 +109,18 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 {
                     if (keyword.Type == KeywordType.Property)
                     {
-                        result &= IsPropertyMissing(keyword.Name, ldf);
+                        result &= IsPropertyPresent(keyword.Name, ldf);
                     }
                     if (keyword.Type == KeywordType.Section)
                     {
-                        result &= IsSectionMissing(keyword.Name, ldf);
+                        result &= IsSectionPresent(keyword.Name, ldf);
                     }
                 }
             }
             return result;
         }
 
-        private bool IsPropertyMissing(String keyword, LDFReader ldf)
+        private bool IsPropertyPresent(String keyword, LDFReader ldf)
         {
             var result = true;
             if (ldf != null && ldf.Model != null)
@@ -129,8 +129,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 // the rule set marks them mandatory for another version.
                 if (LINFormat.IsValidKeyword(keyword, ldf, CheckerDatabase.ProtocolVersion(ldf), true) == true)
                 {
-                    var container = ldf.Model.FindProperty(keyword);
-                    if (container == null || container.IsValid() == false)
+                    var property = ldf.Model.FindProperty(keyword);
+                    if (property == null || property.IsValid() == false)
                     {
                         // -1 is passed as the line because a missing part has no line in the file.
                         SubmitError(-1, CheckerResources.ErrorDescFormatMissingMainProperty, keyword, string.Empty, errorSeverity.warning);
@@ -147,7 +147,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
             return result;
         }
 
-        private bool IsSectionMissing(String keyword, LDFReader ldf)
+        private bool IsSectionPresent(String keyword, LDFReader ldf)
         {
             var result = true;
             if (ldf != null && ldf.Model != null)
