@@ -298,7 +298,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
       }
     }
 
-    public Vector.FileEditors.LINConsistencyChecker.checkType Type
+    public checkType Type
     {
       get { return type; }
       protected set { type = value; }

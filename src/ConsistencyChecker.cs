@@ -156,7 +156,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
                 // signal progress, if requested
                 if (SingleCheckFinished != null)
-                    SingleCheckFinished((int)(((long)((executedChecks) * 100)) / allChecks));
+                    SingleCheckFinished((int)(executedChecks * 100 / allChecks));
             }
 
             runTime.Stop();
@@ -258,8 +258,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
             // reach the real install folder.
             if (AppDomain.CurrentDomain.ShadowCopyFiles == true)
             {
-                Uri Path = new Uri(assemb.CodeBase);
-                return System.IO.Path.GetDirectoryName(Path.LocalPath);
+                Uri codeBaseUri = new Uri(assemb.CodeBase);
+                return Path.GetDirectoryName(codeBaseUri.LocalPath);
             }
             else
             {
@@ -308,7 +308,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
             List<uint> orderUIds = new List<uint>(50);
             List<ILINCheckError>.Enumerator enumErr = errorList.GetEnumerator();
             uint lastUId = 0;
-            List<ILINCheckError> errorsList = new List<ILINCheckError>();
+            List<ILINCheckError> runErrors = new List<ILINCheckError>();
             while (enumErr.MoveNext())
             {
                 uint actUid = enumErr.Current.SourceCheckUid;
@@ -319,22 +319,22 @@ namespace Vector.FileEditors.LINConsistencyChecker
                     // A UID already recorded that appears again after another adds this run to
                     // its group.
                     if (orderedErrors.ContainsKey(lastUId))
-                        orderedErrors[lastUId].AddRange(errorsList);
+                        orderedErrors[lastUId].AddRange(runErrors);
                     else
                     {
-                        orderedErrors.Add(lastUId, new List<ILINCheckError>(errorsList));
+                        orderedErrors.Add(lastUId, new List<ILINCheckError>(runErrors));
                         orderUIds.Add(lastUId);
                     }
-                    errorsList = new List<ILINCheckError>();
+                    runErrors = new List<ILINCheckError>();
                 }
                 lastUId = actUid;
-                errorsList.Add(enumErr.Current);
+                runErrors.Add(enumErr.Current);
             }
-            if (errorsList.Count > 0 && orderedErrors.ContainsKey(lastUId))
-                orderedErrors[lastUId].AddRange(errorsList);
-            else if (errorsList.Count > 0)
+            if (runErrors.Count > 0 && orderedErrors.ContainsKey(lastUId))
+                orderedErrors[lastUId].AddRange(runErrors);
+            else if (runErrors.Count > 0)
             {
-                orderedErrors.Add(lastUId, new List<ILINCheckError>(errorsList));
+                orderedErrors.Add(lastUId, new List<ILINCheckError>(runErrors));
                 orderUIds.Add(lastUId);
             }
 

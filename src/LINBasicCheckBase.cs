@@ -105,7 +105,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
           {
             foreach (string version in validProtocolVersion)
             {
-              if (version.ToString() == protocolVersionProperty.Value)
+              if (version == protocolVersionProperty.Value)
               {
                 isValidProtocolVersion = true;
                 isSupportedProtocolVersion = Enumerable.Contains(supportedProtocolVersion, version);
@@ -123,7 +123,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
           {
             foreach (string version in validLanguageVersion)
             {
-              if (version.ToString() == languageVersionProperty.Value)
+              if (version == languageVersionProperty.Value)
               {
                 isValidLanguageVersion = true;
                 isSupportedLanguageVersion = Enumerable.Contains(supportedLanguageVersion, version);
@@ -339,7 +339,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                   bool supported = false;
                   foreach (string item in supportedProtocolVersion)
                   {
-                    if (item.ToString() == protocolProp.Value)
+                    if (item == protocolProp.Value)
                     {
                       supported = true;
                       break;
