@@ -130,9 +130,9 @@ namespace Vector.FileEditors.LINConsistencyChecker
 					// 7 characters is compared as it stands and does not correspond.
 					if (languageVersion.Length > 6)
 					{
-						char[] array = languageVersion.ToCharArray();
-						array[6] = protocolVersion[6];
-						languageVersion = new string(array);
+						char[] languageChars = languageVersion.ToCharArray();
+						languageChars[6] = protocolVersion[6];
+						languageVersion = new string(languageChars);
 					}
 				}
 				if (protocolVersion== CheckerResources.KeywordLINOEMvariantProtocolVersion)

@@ -24,7 +24,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
           {
                // The OEM variant protocol keyword is swapped for one token so that the later split
                // on spaces keeps it as a single word.
-               if (text.Contains("OEM variant"))
+               if (text.Contains(CheckerResources.KeywordLINOEMvariantProtocolVersion))
                {
                     text = text.Replace(CheckerResources.KeywordLINOEMvariantProtocolVersion, "OEM_variant");
                }
@@ -728,10 +728,10 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
                // This is the first ';' after the name. The text from it to the end is removed,
                // except the final character.
-               int lastOfSemiColon = tempString.IndexOf(';');
-               if (lastOfSemiColon >= 0)
+               int indexOfSemiColon = tempString.IndexOf(';');
+               if (indexOfSemiColon >= 0)
                {
-                    tempString = tempString.Remove(lastOfSemiColon, tempString.Length - lastOfSemiColon - 1);
+                    tempString = tempString.Remove(indexOfSemiColon, tempString.Length - indexOfSemiColon - 1);
                }
 
                resultString = tempString;
