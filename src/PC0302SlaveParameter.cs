@@ -39,7 +39,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 						p2MinKey = string.Empty;
 						// All constraints are rebuilt for every slave node, because the NAD and
 						// P2min definitions chosen depend on that node's protocol version.
-						ParameterConstraint<double> nadGeneral = null, nadUserDef = null, nadBroadCast = null, nadFunctional = null, supplierID = null, functionID = null, variantID = null, p2MinAsOf21 = null, messageIDRange = null;
+						ParameterConstraint<double> nadGeneral = null, nadUserDef = null, nadBroadCast = null, nadFunctional = null, supplierID = null, functionID = null, variantID = null, p2MinConstraint = null, messageIDRange = null;
 
 						string[] nadGeneralRange = null, nadUserDefRange = null, nadBroadCastRange = null, nadFunctionalRange = null, supplierIDRange = null, functionIDRange = null, variantIDRange = null, p2MinRange = null, messageIDRangeRange = null;
 
@@ -127,7 +127,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 						if ((null != p2MinRange) && (2 == p2MinRange.Length) &&
 							TryParseDouble(p2MinRange[0], out p2MinMin) && TryParseDouble(p2MinRange[1], out p2MinMax))
 						{
-							p2MinAsOf21 = new ParameterConstraint<double>(302u, p2MinKey, true, string.Empty, p2MinMin, p2MinMax);
+							p2MinConstraint = new ParameterConstraint<double>(302u, p2MinKey, true, string.Empty, p2MinMin, p2MinMax);
 						}
 
 						messageIDRangeRange = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameMessageIDRange);
@@ -275,11 +275,11 @@ namespace Vector.FileEditors.LINConsistencyChecker
 							double p2Min = 0;
 							slveNode.GetP2Min(ref p2Min);
 							Container.Prop propP2Min = slveNodeContainer.FindProperty(CheckerResources.KeywordLDFP2min);
-							if ((null != propP2Min) && (propP2Min.IsValid()) && !RunHelper(p2Min, p2MinAsOf21))
+							if ((null != propP2Min) && (propP2Min.IsValid()) && !RunHelper(p2Min, p2MinConstraint))
 							{
 								SubmitError(propP2Min.Line, CheckerResources.ErrorDescParameterInvalid,
 									string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(slveNode.Name, ldf), CheckerResources.KeywordLDFP2min),
-									PrintRange(new List<ParameterConstraint<double>> { p2MinAsOf21 }), errorSeverity.warning);
+									PrintRange(new List<ParameterConstraint<double>> { p2MinConstraint }), errorSeverity.warning);
 
 								bResult = false;
 							}
@@ -499,11 +499,10 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
 			if (CheckerDatabase.IsJ2602(ldf))
 			{
-				int num = messageIDs.Count;
 				// For J2602, only the trailing run of IDs from 56 to 59 is removed, working
 				// backwards. The first ID outside that range stops the removal. Removing only at
 				// the end keeps the indices aligned with Props.
-				for (int iIdx = num - 1; iIdx >= 0; iIdx--)
+				for (int iIdx = messageIDs.Count - 1; iIdx >= 0; iIdx--)
 				{
 					if ((55 < messageIDs[iIdx]) && (60 > messageIDs[iIdx]))
 					{

@@ -82,11 +82,11 @@ namespace Vector.FileEditors.LINConsistencyChecker
                             {
                                 nadConstraintString = CheckerResources.DefinitionNameNADGeneral;
                             }
-                            var nadConstraint = ldf.XmlReader.GetDefinitionListByName(nadConstraintString);
-                            if (nadConstraint != null &&
-                                2 == nadConstraint.Length &&
-                                TryParseDouble(nadConstraint[0], out nadMinG) &&
-                                TryParseDouble(nadConstraint[1], out nadMaxG))
+                            var nadRange = ldf.XmlReader.GetDefinitionListByName(nadConstraintString);
+                            if (nadRange != null &&
+                                2 == nadRange.Length &&
+                                TryParseDouble(nadRange[0], out nadMinG) &&
+                                TryParseDouble(nadRange[1], out nadMaxG))
                             {
                                 // The old NAD, supplier ID and function ID accept one more than
                                 // the defined maximum, while the new NAD uses the defined maximum;
@@ -96,20 +96,20 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 newNad = new ParameterConstraint<double>(305, nadConstraintString, true, string.Empty, nadMinG, nadMaxG);
                             }
 
-                            var supplierConstraint = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameSupplierID);
-                            if (supplierConstraint != null &&
-                                2 == supplierConstraint.Length &&
-                                TryParseDouble(supplierConstraint[0], out supIdMinG) &&
-                                TryParseDouble(supplierConstraint[1], out supIdMaxG))
+                            var supplierIDRange = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameSupplierID);
+                            if (supplierIDRange != null &&
+                                2 == supplierIDRange.Length &&
+                                TryParseDouble(supplierIDRange[0], out supIdMinG) &&
+                                TryParseDouble(supplierIDRange[1], out supIdMaxG))
                             {
                                 supplierID = new ParameterConstraint<double>(305, CheckerResources.DefinitionNameSupplierID, true, string.Empty, supIdMinG, supIdMaxG + 1);
                             }
 
-                            var funcIDConstraint = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameFunctionID);
-                            if (funcIDConstraint != null &&
-                                2 == funcIDConstraint.Length &&
-                                TryParseDouble(funcIDConstraint[0], out funcIdMinG) &&
-                                TryParseDouble(funcIDConstraint[1], out funcIdMaxG))
+                            var functionIDRange = ldf.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameFunctionID);
+                            if (functionIDRange != null &&
+                                2 == functionIDRange.Length &&
+                                TryParseDouble(functionIDRange[0], out funcIdMinG) &&
+                                TryParseDouble(functionIDRange[1], out funcIdMaxG))
                             {
                                 functionID = new ParameterConstraint<double>(305, CheckerResources.DefinitionNameFunctionID, true, string.Empty, funcIdMinG, funcIdMaxG + 1);
                             }
@@ -177,12 +177,12 @@ namespace Vector.FileEditors.LINConsistencyChecker
                         Container freeSlotContainer = schedTableModel.FindContainer(LINFormat.GetOrginalName(CheckerResources.KeywordLDFFreeFormat, ldf), d_cache[schedSlot.SlotType]);
                         if (freeSlotContainer != null && freeSlotContainer.IsValid())
                         {
-                            string str = freeSlotContainer.GetText();
-                            if (!string.IsNullOrWhiteSpace(str))
+                            string freeFormatText = freeSlotContainer.GetText();
+                            if (!string.IsNullOrWhiteSpace(freeFormatText))
                             {
                                 // Empty entries are dropped, so "1,,2" yields two bytes, numbered
                                 // D1 and D2.
-                                string[] bytes = str.Split(
+                                string[] bytes = freeFormatText.Split(
                                             new char[] { ',' },
                                             System.StringSplitOptions.RemoveEmptyEntries);
 
@@ -201,7 +201,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         // The byte range is used only when the definition list has
                                         // exactly two parseable entries; otherwise parsed bytes go
                                         // unchecked.
-                                        paramConstraint = new ParameterConstraint<double>(305, string.Empty, true, string.Empty, ffMinG, ffMaxG); ;
+                                        paramConstraint = new ParameterConstraint<double>(305, string.Empty, true, string.Empty, ffMinG, ffMaxG);
                                     }
 
                                     int count = 0;
@@ -211,19 +211,19 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         // in findings.
                                         count++;
                                         double dataByteValue = 0;
-                                        bool tryParse = false;
+                                        bool parsed = false;
                                         // Entries containing "0x" are read as hexadecimal;
                                         // one that is not hex digits after the prefix is
                                         // reported as not readable.
                                         if (b.Trim().Contains("0x"))
                                         {
-                                            tryParse = TryParseHex(b.Trim(), out dataByteValue);
+                                            parsed = TryParseHex(b.Trim(), out dataByteValue);
                                         }
                                         else if (TryParseDouble(b.Trim(), out dataByteValue))
                                         {
-                                            tryParse = true;
+                                            parsed = true;
                                         }
-                                        if (tryParse)
+                                        if (parsed)
                                         {
                                             if (paramConstraint != null)
                                             {

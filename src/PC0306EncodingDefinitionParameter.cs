@@ -22,19 +22,19 @@ namespace Vector.FileEditors.LINConsistencyChecker
         {
             bool result = true;
 
-            ParameterConstraint<double> minSizeValueScalar = null;
+            ParameterConstraint<double> encodingParamConstraint = null;
             string[] dataList = null;
 
             dataList = ldf?.XmlReader.GetDefinitionListByName(CheckerResources.DefinitionNameValidEncodingTypeParam);
-            double scalarStart, scalarEnd;
+            double encodingParamMin, encodingParamMax;
             if (dataList != null &&
                 2 == dataList.Length &&
-                TryParseDouble(dataList[0], out scalarStart) &&
-                TryParseDouble(dataList[1], out scalarEnd))
+                TryParseDouble(dataList[0], out encodingParamMin) &&
+                TryParseDouble(dataList[1], out encodingParamMax))
             {
                 // The constraint is labelled with the scalar signal length name and check id 308,
                 // although its range comes from the encoding parameter definition.
-                minSizeValueScalar = new ParameterConstraint<double>(308, CheckerResources.DefinitionNameScalarSignalLength, true, string.Empty, scalarStart, scalarEnd);
+                encodingParamConstraint = new ParameterConstraint<double>(308, CheckerResources.DefinitionNameScalarSignalLength, true, string.Empty, encodingParamMin, encodingParamMax);
             }
             if (ldf == null || ldf.Model == null)
             {
@@ -67,23 +67,23 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 {
                     foreach (ILinearEncoding enc in en.LinearEncodings)
                     {
-                        if (false == RunHelper(enc.LowerBound, minSizeValueScalar))
+                        if (false == RunHelper(enc.LowerBound, encodingParamConstraint))
                         {
                             SubmitError(
                                             encodingContr.Line,
                                             CheckerResources.ErrorDescParameterInvalid,
                                             string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(en.Name, ldf), CheckerResources.KeywordLINMinValue),
-                                            PrintRange(new System.Collections.Generic.List<ParameterConstraint<double>> { minSizeValueScalar }),
+                                            PrintRange(new System.Collections.Generic.List<ParameterConstraint<double>> { encodingParamConstraint }),
                                             errorSeverity.warning);
                             result = false;
                         }
-                        if (false == RunHelper(enc.UpperBound, minSizeValueScalar))
+                        if (false == RunHelper(enc.UpperBound, encodingParamConstraint))
                         {
                             SubmitError(
                                             encodingContr.Line,
                                             CheckerResources.ErrorDescParameterInvalid,
                                             string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(en.Name, ldf), CheckerResources.KeywordLINMaxValue),
-                                            PrintRange(new System.Collections.Generic.List<ParameterConstraint<double>> { minSizeValueScalar }),
+                                            PrintRange(new System.Collections.Generic.List<ParameterConstraint<double>> { encodingParamConstraint }),
                                             errorSeverity.warning);
                             result = false;
                         }
@@ -97,13 +97,13 @@ namespace Vector.FileEditors.LINConsistencyChecker
                         // ranged textual encodings are not checked here.
                         if (enc.LowerBound == enc.UpperBound)
                         {
-                            if (false == RunHelper(enc.LowerBound, minSizeValueScalar))
+                            if (false == RunHelper(enc.LowerBound, encodingParamConstraint))
                             {
                                 SubmitError(
                                                     encodingContr.Line,
                                                     CheckerResources.ErrorDescParameterInvalid,
                                                     string.Format(CheckerResources.ErrorDescSource_2, LINFormat.GetOrginalName(en.Name, ldf), CheckerResources.KeywordLINSignalValue),
-                                                    PrintRange(new System.Collections.Generic.List<ParameterConstraint<double>> { minSizeValueScalar }),
+                                                    PrintRange(new System.Collections.Generic.List<ParameterConstraint<double>> { encodingParamConstraint }),
                                                     errorSeverity.warning);
                                 result = false;
                             }
