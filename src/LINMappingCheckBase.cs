@@ -83,7 +83,6 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 if (ldf != null && ldf.Model != null)
                 {
                     var slaves = CheckerDatabase.Slaves(ldf);
-                    var signals = CheckerDatabase.Signals(ldf);
 
                     var configContainer = ldf.Model.FindContainer(CheckerResources.KeywordLDFNodeAttributes);
                     if (slaves != null)
@@ -149,7 +148,6 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 if (ldf != null && ldf.Model != null)
                 {
                     var slaves = CheckerDatabase.Slaves(ldf);
-                    var signals = CheckerDatabase.Signals(ldf);
 
                     var configContainer = ldf.Model.FindContainer(CheckerResources.KeywordLDFNodeAttributes);
                     if (slaves != null)
@@ -269,7 +267,6 @@ namespace Vector.FileEditors.LINConsistencyChecker
                 if (ldf != null && ldf.Model != null)
                 {
                     var slaves = CheckerDatabase.Slaves(ldf);
-                    var signals = CheckerDatabase.Signals(ldf);
 
                     var configContainer = ldf.Model.FindContainer(CheckerResources.KeywordLDFNodeAttributes);
                     if (slaves != null)
@@ -472,7 +469,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 // This lists the publishers already seen among this
                                 // event-triggered frame's associated frames. A second associated
                                 // frame from the same publisher is reported.
-                                List<ICOMdbLib.INode> slots = new List<ICOMdbLib.INode>();
+                                List<ICOMdbLib.INode> publishers = new List<ICOMdbLib.INode>();
                                 foreach (ICOMdbLib.ILINUnconditionalFrame associatedFrame in trFrame.AssociatedFrames)
                                 {
                                     ids.Add(associatedFrame.ID);
@@ -480,12 +477,12 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     {
                                         foreach (ICOMdbLib.IMappedSignal mapping in associatedFrame.MappedSignals)
                                         {
-                                            bool isMotorolla = CheckerDatabase.IsMotorola(ldf);
+                                            bool isMotorola = CheckerDatabase.IsMotorola(ldf);
                                             // A comparable start below 8 means the signal begins
                                             // in byte 0 of an associated frame, which is reported.
                                             // The break limits this to one error per associated
                                             // frame.
-                                            if (8 > LINEncoding.ComparableSignalStart(isMotorolla, (int)mapping.Startbit))
+                                            if (8 > LINEncoding.ComparableSignalStart(isMotorola, (int)mapping.Startbit))
                                             {
                                                 SubmitError(trFrameEntry.Line, CheckerResources.ErrorDescMappingEVTEmptyFstByte, LINFormat.GetOrginalName(trFrame.Name, ldf), string.Empty, errorSeverity.warning);
                                                 success = false;
@@ -498,14 +495,14 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     // compared.
                                     if (associatedFrame.TxNodes != null && 1 == associatedFrame.TxNodes.Count)
                                     {
-                                        if (slots.Contains(associatedFrame.TxNodes[0]))
+                                        if (publishers.Contains(associatedFrame.TxNodes[0]))
                                         {
                                             SubmitError(trFrameEntry.Line, string.Format(CheckerResources.ErrorDescModellingETFAssociatedFramesPublisher), string.Format(CheckerResources.ErrorDescSource_4, LINFormat.GetOrginalName(trFrame.Name, ldf), LINFormat.GetOrginalName(associatedFrame.Name, ldf)), string.Empty, errorSeverity.warning);
                                             success = false;
                                         }
                                         else
                                         {
-                                            slots.Add(associatedFrame.TxNodes[0]);
+                                            publishers.Add(associatedFrame.TxNodes[0]);
                                         }
                                     }
                                 }
@@ -556,7 +553,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 // position. For example, a 2-byte frame gets 16 flags. Each flag
                                 // is set as a signal claims that bit, and the flags are used
                                 // afterwards to find overlaps and unused bytes.
-                                bool[] mappedBytes = new bool[frame.Size * 8];
+                                bool[] mappedBits = new bool[frame.Size * 8];
 
                                 var unconditionalFrame = frame as ICOMdbLib.ILINUnconditionalFrame;
                                 if (unconditionalFrame != null)
@@ -565,13 +562,13 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     {
                                         if (mapping.Signal != null)
                                         {
-                                            bool isMotorolla = CheckerDatabase.IsMotorola(ldf);
+                                            bool isMotorola = CheckerDatabase.IsMotorola(ldf);
                                             // Comparable start and end turn the mapped start bit
                                             // into one ordering for both byte orders, so Intel and
                                             // Motorola signals can be checked against the same
                                             // inclusive range firstCmpBit..lastCmpBit.
-                                            int firstCmpBit = LINEncoding.ComparableSignalStart(isMotorolla, (int)mapping.Startbit);
-                                            int lastCmpBit = LINEncoding.ComparableSignalEnd(isMotorolla, (int)mapping.Startbit, (int)mapping.Signal.Bitcount);
+                                            int firstCmpBit = LINEncoding.ComparableSignalStart(isMotorola, (int)mapping.Startbit);
+                                            int lastCmpBit = LINEncoding.ComparableSignalEnd(isMotorola, (int)mapping.Startbit, (int)mapping.Signal.Bitcount);
 
                                             // The boundary limits are applied only to J2602 files
                                             // and to files whose protocol version equals the LIN
@@ -612,10 +609,10 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                 {
                                                     // Bits past the frame end are skipped, so a signal
                                                     // that was already reported as out of frame cannot
-                                                    // index outside mappedBytes.
-                                                    if (bit < mappedBytes.Length)
+                                                    // index outside mappedBits.
+                                                    if (bit < mappedBits.Length)
                                                     {
-                                                        if (mappedBytes[bit] == true)
+                                                        if (mappedBits[bit] == true)
                                                         {
                                                             SubmitError(frameEntry.Line, CheckerResources.ErrorDescMappingSignalOverlap, string.Format(CheckerResources.ErrorDescSource_4, LINFormat.GetOrginalName(frame.Name, ldf), LINFormat.GetOrginalName(mapping.Signal.Name, ldf)), string.Empty, errorSeverity.warning);
                                                             success = false;
@@ -624,7 +621,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                             // rest of that signal's bits are then left unmarked.
                                                             break;
                                                         }
-                                                        mappedBytes[bit] = true;
+                                                        mappedBits[bit] = true;
                                                     }
                                                 }
                                             }
@@ -648,16 +645,16 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     // Only whole bytes are tested, because i + 7 must stay inside
                                     // the array. The loop stops at the first fully unused byte, so
                                     // a frame gets at most one notification.
-                                    for (int i = start; i + 7 < mappedBytes.Length; i += 8)
+                                    for (int i = start; i + 7 < mappedBits.Length; i += 8)
                                     {
-                                        if (mappedBytes[i] == false &&
-                                            mappedBytes[i + 1] == false &&
-                                            mappedBytes[i + 2] == false &&
-                                            mappedBytes[i + 3] == false &&
-                                            mappedBytes[i + 4] == false &&
-                                            mappedBytes[i + 5] == false &&
-                                            mappedBytes[i + 6] == false &&
-                                            mappedBytes[i + 7] == false)
+                                        if (mappedBits[i] == false &&
+                                            mappedBits[i + 1] == false &&
+                                            mappedBits[i + 2] == false &&
+                                            mappedBits[i + 3] == false &&
+                                            mappedBits[i + 4] == false &&
+                                            mappedBits[i + 5] == false &&
+                                            mappedBits[i + 6] == false &&
+                                            mappedBits[i + 7] == false)
                                         {
                                             // This finding is raised as a notification rather than
                                             // a warning, but it still makes the check return

@@ -8,12 +8,11 @@ namespace Vector.FileEditors.LINConsistencyChecker
 		/// <summary>
 		/// With the signal as a parameter, return the corosponding frame if exists.
 		/// </summary>
-		/// <param name="sig">ISigmnal</param>
+		/// <param name="sig">ISignal</param>
 		/// <param name="ldf">The current LDFReader.</param>
 		/// <returns>Corosponding frame or Null.</returns>
 		public static COMdbLib.ILINFrame GetFrameFromSignal(COMdbLib.ISignal sig, LDFReader ldf)
 		{
-			COMdbLib.ILINFrame frame = null;
 			COMdbLib.ILINFrameSet frames = CheckerDatabase.Frames(ldf);
 			if (frames != null)
 			{
@@ -34,9 +33,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
 					}
 				}
 			}
-			// frame is never reassigned, so a signal that is not found, or a null frame set, gives
-			// null.
-			return frame;
+			return null;
 		}
 	}
 }

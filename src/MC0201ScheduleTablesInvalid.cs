@@ -127,7 +127,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                 // Tables are located in the text by their original name, so a
                                 // table whose name cannot be mapped back to a container is skipped
                                 // without any warning.
-                                Container scheduleTableContainer = sectionScheduleTables.FindContainer(LINFormat.GetOrginalName((tb as COMdbLib.ILINModellingObject).Name, ldf));
+                                Container scheduleTableContainer = sectionScheduleTables.FindContainer(LINFormat.GetOrginalName(tb.Name, ldf));
                                 if (null != scheduleTableContainer && scheduleTableContainer.IsValid())
                                 {
                                     if (null == tb.Slots || 0 >= tb.Slots.Count)
@@ -135,7 +135,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         SubmitError(
                                                     scheduleTableContainer.Line,
                                                     CheckerResources.ErrorDescModellingNoObjectDefined,
-                                                    string.Format(CheckerResources.ErrorDescSource_3, CheckerResources.KeywordLDFScheduleTables, LINFormat.GetOrginalName((tb as COMdbLib.ILINModellingObject).Name, ldf)),
+                                                    string.Format(CheckerResources.ErrorDescSource_3, CheckerResources.KeywordLDFScheduleTables, LINFormat.GetOrginalName(tb.Name, ldf)),
                                                     string.Empty,
                                                     errorSeverity.warning);
                                         retVal = false;
@@ -185,7 +185,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         {
                                             if (null != slot.LINFrame)
                                             {
-                                                keyword = LINFormat.GetOrginalName((slot.LINFrame as COMdbLib.IStructDef).Name, ldf);
+                                                keyword = LINFormat.GetOrginalName(slot.LINFrame.Name, ldf);
                                                 containedFrames.Add(slot.LINFrame);
                                             }
                                             COMdbLib.IAssignNADSlot assignNAD = slot as COMdbLib.IAssignNADSlot;
@@ -247,7 +247,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                             }
                                             else
                                             {
-                                                scheduleTableFrameContainer = scheduleTableContainer.FindContainer(LINFormat.GetOrginalName((slot.LINFrame as COMdbLib.IStructDef).Name, ldf));
+                                                scheduleTableFrameContainer = scheduleTableContainer.FindContainer(LINFormat.GetOrginalName(slot.LINFrame.Name, ldf));
                                             }
                                             if (null != scheduleTableFrameContainer &&
                                                 scheduleTableFrameContainer.IsValid())
@@ -276,8 +276,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                             i_Line,
                                                             string.Format(
                                                             CheckerResources.ErrorDescModellingFrameNotListedINConfigFramesList,
-                                                            (assignFrameIDSlot.FrameToAssign as COMdbLib.IStructDef).Name,
-                                                            (assignFrameIDSlot.LINSlaveNode as COMdbLib.INode).Name
+                                                            assignFrameIDSlot.FrameToAssign.Name,
+                                                            assignFrameIDSlot.LINSlaveNode.Name
                                                             ),
                                                             string.Format(
                                                             CheckerResources.ErrorDescSource_4,
@@ -306,8 +306,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                                             i_Line,
                                                             string.Format(
                                                                 CheckerResources.ErrorDescModellingFrameNotListedINConfigFramesList,
-                                                                (unassignFrameIDSlot.FrameToUnassign as COMdbLib.IStructDef).Name,
-                                                                (unassignFrameIDSlot.LINSlaveNode as COMdbLib.INode).Name
+                                                                unassignFrameIDSlot.FrameToUnassign.Name,
+                                                                unassignFrameIDSlot.LINSlaveNode.Name
                                                             ),
                                                             string.Format(
                                                                 CheckerResources.ErrorDescSource_4,
@@ -764,10 +764,10 @@ namespace Vector.FileEditors.LINConsistencyChecker
             double retVal = 0;
             if (null != ldf)
             {
-                COMdbLib.ILINBus busS = CheckerDatabase.LINBus(ldf);
-                if (null != busS && null != busS.LINMasterNode)
+                COMdbLib.ILINBus bus = CheckerDatabase.LINBus(ldf);
+                if (null != bus && null != bus.LINMasterNode)
                 {
-                    double baud = busS.BaudRate;
+                    double baud = bus.BaudRate;
                     // With a baud rate of 0 this gives infinity; the method returns 0 only when
                     // the bus or its master node is missing.
                     retVal = 1 / baud;
@@ -839,8 +839,8 @@ namespace Vector.FileEditors.LINConsistencyChecker
             }
             else if (frame is COMdbLib.ILINEventTriggeredFrame)
             {
-                COMdbLib.ILINEventTriggeredFrame sporadicFrame = frame as COMdbLib.ILINEventTriggeredFrame;
-                foreach (COMdbLib.ILINUnconditionalFrame cf in sporadicFrame.AssociatedFrames)
+                COMdbLib.ILINEventTriggeredFrame eventTriggeredFrame = frame as COMdbLib.ILINEventTriggeredFrame;
+                foreach (COMdbLib.ILINUnconditionalFrame cf in eventTriggeredFrame.AssociatedFrames)
                 {
                     frameHolder.Add(cf);
                 }

@@ -36,55 +36,55 @@ namespace Vector.FileEditors.LINConsistencyChecker
             {
                 if (null != ldf && null != ldf.Model)
                 {
-                    COMdbLib.ILINSlaveNodeSet norSlaveNodes = CheckerDatabase.Slaves(ldf);
-                    if (null != norSlaveNodes)
+                    COMdbLib.ILINSlaveNodeSet slaveNodes = CheckerDatabase.Slaves(ldf);
+                    if (null != slaveNodes)
                     {
-                        foreach (COMdbLib.ILINSlaveNode norSlave in norSlaveNodes)
+                        foreach (COMdbLib.ILINSlaveNode slaveNode in slaveNodes)
                         {
                             Container sectionNodeAttributes = ldf.Model.FindContainer(
                                 CheckerResources.KeywordLDFNodeAttributes);
                             if (null != sectionNodeAttributes && sectionNodeAttributes.IsValid())
                             {
-                                Container norAttributesContainer = sectionNodeAttributes.FindContainer(LINFormat.GetOrginalName(
-                                    (norSlave as COMdbLib.INode).Name, ldf));
-                                if (null != norAttributesContainer && norAttributesContainer.IsValid())
+                                Container slaveAttributesContainer = sectionNodeAttributes.FindContainer(LINFormat.GetOrginalName(
+                                    slaveNode.Name, ldf));
+                                if (null != slaveAttributesContainer && slaveAttributesContainer.IsValid())
                                 {
-                                    COMdbLib.ISignal errorSignal = norSlave.ResponseErrorSignal;
+                                    COMdbLib.ISignal errorSignal = slaveNode.ResponseErrorSignal;
                                     if (null != errorSignal)
                                     {
-                                        Container.Prop errorTypePropertie = norAttributesContainer.FindProperty(CheckerResources.KeywordLDFResponseErrorSignal);
-                                        if (null != errorTypePropertie && errorTypePropertie.IsValid()) 
+                                        Container.Prop responseErrorProperty = slaveAttributesContainer.FindProperty(CheckerResources.KeywordLDFResponseErrorSignal);
+                                        if (null != responseErrorProperty && responseErrorProperty.IsValid()) 
                                         {
-                                            int u_Line = errorTypePropertie.Line;
+                                            int i_Line = responseErrorProperty.Line;
                                             // J2602 slaves need a 3-bit response error signal, and
                                             // all others need 1 bit; nothing is reported if the
                                             // property line cannot be found.
-                                            if (CheckerDatabase.IsJ2602(norSlave.ProtocolVersion) &&
+                                            if (CheckerDatabase.IsJ2602(slaveNode.ProtocolVersion) &&
                                                 3 != errorSignal.Bitcount)
                                             {
                                                 SubmitError(
-                                                u_Line,
+                                                i_Line,
                                                 String.Format(
                                                     CheckerResources.ErrorDescModellingInvalidResponseErrorSignal, "3"),
                                                 String.Format(
                                                     CheckerResources.ErrorDescSource_2, 
-                                                    LINFormat.GetOrginalName((norSlave as COMdbLib.INode).Name, ldf),
+                                                    LINFormat.GetOrginalName(slaveNode.Name, ldf),
                                                     CheckerResources.KeywordLDFResponseErrorSignal
                                                 ),
                                                 String.Empty,
                                                 errorSeverity.warning);
                                                 retVal = false;
                                             }
-                                            else if (!CheckerDatabase.IsJ2602(norSlave.ProtocolVersion) &&
+                                            else if (!CheckerDatabase.IsJ2602(slaveNode.ProtocolVersion) &&
                                                 1 != errorSignal.Bitcount)
                                             {
                                                 SubmitError(
-                                                u_Line,
+                                                i_Line,
                                                 String.Format(
                                                     CheckerResources.ErrorDescModellingInvalidResponseErrorSignal, "1"),
                                                 String.Format(
                                                     CheckerResources.ErrorDescSource_2,
-                                                    LINFormat.GetOrginalName((norSlave as COMdbLib.INode).Name, ldf),
+                                                    LINFormat.GetOrginalName(slaveNode.Name, ldf),
                                                     CheckerResources.KeywordLDFResponseErrorSignal
                                                 ),
                                                 String.Empty,
@@ -98,18 +98,18 @@ namespace Vector.FileEditors.LINConsistencyChecker
 
                                     // A duplicate is reported only when its property line can be
                                     // found, but the value is never added twice in either case.
-                                    if (l_NAD.Contains(norSlave.ConfiguredNAD))
+                                    if (l_NAD.Contains(slaveNode.ConfiguredNAD))
                                     {
-                                        Container.Prop keywordConfiguredNAD = norAttributesContainer.FindProperty(CheckerResources.KeywordLDFConfiguredNAD);
+                                        Container.Prop keywordConfiguredNAD = slaveAttributesContainer.FindProperty(CheckerResources.KeywordLDFConfiguredNAD);
                                         if (null != keywordConfiguredNAD && keywordConfiguredNAD.IsValid())
                                         {
-                                            int u_Line = keywordConfiguredNAD.Line;
+                                            int i_Line = keywordConfiguredNAD.Line;
                                             SubmitError(
-                                                u_Line,
+                                                i_Line,
                                                 CheckerResources.ErrorDescModellingNotUniqueNAD,
                                                 String.Format(
                                                     CheckerResources.ErrorDescSource_2,
-                                                    LINFormat.GetOrginalName((norSlave as COMdbLib.INode).Name, ldf),
+                                                    LINFormat.GetOrginalName(slaveNode.Name, ldf),
                                                     CheckerResources.KeywordLDFConfiguredNAD
                                                 ),
                                                 String.Empty,
@@ -119,25 +119,25 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     }
                                     else
                                     {
-                                        l_NAD.Add(norSlave.ConfiguredNAD);
+                                        l_NAD.Add(slaveNode.ConfiguredNAD);
                                     }
                                     UInt32 u_initNAD = 0;
                                     // The value is 0 if the getter does not set it, so slaves
                                     // without an initial NAD all collide on 0 and every one after
                                     // the first is reported.
-                                    norSlave.GetInitialNAD(ref u_initNAD);
+                                    slaveNode.GetInitialNAD(ref u_initNAD);
                                     if (l_initNAD.Contains(u_initNAD))
                                     {
-                                        Container.Prop keywordInitialNAD = norAttributesContainer.FindProperty(CheckerResources.KeywordLDFInitialNAD);
+                                        Container.Prop keywordInitialNAD = slaveAttributesContainer.FindProperty(CheckerResources.KeywordLDFInitialNAD);
                                         if (null != keywordInitialNAD && keywordInitialNAD.IsValid())
                                         {
-                                            int u_Line = keywordInitialNAD.Line;
+                                            int i_Line = keywordInitialNAD.Line;
                                             SubmitError(
-                                                u_Line,
+                                                i_Line,
                                                 CheckerResources.ErrorDescModellingNotUniqueInitNAD,
                                                 String.Format(
                                                     CheckerResources.ErrorDescSource_2,
-                                                    LINFormat.GetOrginalName((norSlave as COMdbLib.INode).Name, ldf),
+                                                    LINFormat.GetOrginalName(slaveNode.Name, ldf),
                                                     CheckerResources.KeywordLDFInitialNAD
                                                 ),
                                                 String.Empty,
@@ -149,7 +149,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                     {
                                         l_initNAD.Add(u_initNAD);
                                     }
-                                    Container keywordConfigurableFrames = norAttributesContainer.FindContainer(CheckerResources.KeywordLDFConfigurableFrames);
+                                    Container keywordConfigurableFrames = slaveAttributesContainer.FindContainer(CheckerResources.KeywordLDFConfigurableFrames);
                                     if (null != keywordConfigurableFrames && keywordConfigurableFrames.IsValid())
                                     {
                                         // The list is per slave, so the same message identifier in
@@ -193,7 +193,7 @@ namespace Vector.FileEditors.LINConsistencyChecker
                                         String.Format(
                                             CheckerResources.ErrorDescSource_3,
                                             CheckerResources.KeywordLDFNodeAttributes,
-                                            LINFormat.GetOrginalName((norSlave as COMdbLib.INode).Name, ldf)
+                                            LINFormat.GetOrginalName(slaveNode.Name, ldf)
                                         ),
                                         String.Empty,
                                         errorSeverity.warning);
