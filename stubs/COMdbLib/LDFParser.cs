@@ -456,7 +456,7 @@ namespace Vector.COMdbLib
                 foreach (Token name in names)
                 {
                     SlaveNode slave = new SlaveNode { Name = name.Text, Bus = bus };
-                    if (Define(nodes, name, (INode)slave))
+                    if (Define(nodes, name, slave))
                     {
                         bus.Slaves.Add(slave);
                     }
@@ -493,7 +493,7 @@ namespace Vector.COMdbLib
             {
                 Warn(CodeRepeated, masterName, "Repeated definition ignored");
             }
-            else if (Define(nodes, masterName, (INode)master))
+            else if (Define(nodes, masterName, master))
             {
                 bus.Master = master;
             }
@@ -646,7 +646,7 @@ namespace Vector.COMdbLib
             List<Token> associated = Identifiers("Frame name");
             End();
             SporadicFrame frame = new SporadicFrame { Name = name.Text, FrameType = LINFrameType.LINFrameTypeSporadic };
-            if (Define(frames, name, (Frame)frame))
+            if (Define(frames, name, frame))
             {
                 frameList.Add(frame);
                 resolve.Add(() => associated.ForEach(t => frame.Associated.Add(FindAssociated(t))));
@@ -670,7 +670,7 @@ namespace Vector.COMdbLib
             EventTriggeredFrame frame = new EventTriggeredFrame { Name = name.Text, ID = Unsigned("Frame ID"), FrameType = LINFrameType.LINFrameTypeEventTriggered };
             List<Token> associated = Accept(",") ? Identifiers("Frame name") : new List<Token>();
             End();
-            if (Define(frames, name, (Frame)frame))
+            if (Define(frames, name, frame))
             {
                 frameList.Add(frame);
                 resolve.Add(() =>
